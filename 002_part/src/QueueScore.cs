@@ -105,7 +105,7 @@ public class QueueScore : QueueBase {
 		sprite.SetAnchor( notePrefabs[index].anchor.gameObject, 18, 500, -18, 500 );
 		sprite.UpdateAnchors();
 
-		if( GameController.sharedInstance.currentBonusLevel != BonusLevel.None )
+		if( GameController.sharedInstance.currentBonusLevel != GameBonusLevel.Normal )
 		{
 			sprite.spriteName = bonusNoteNames[ (int)GameController.sharedInstance.currentBonusLevel - 1 ];
 		}
@@ -184,7 +184,7 @@ public class QueueScore : QueueBase {
 	/// bonus-styled ones. With no bonus this does nothing.
 	/// </summary>
 	public void UpdateBonusNote() {
-		if ( GameController.sharedInstance.currentBonusLevel == BonusLevel.None )
+		if ( GameController.sharedInstance.currentBonusLevel == GameBonusLevel.Normal )
 			return;
 
 		for ( int i = 0; i < allNotes.Length; i ++ ) {

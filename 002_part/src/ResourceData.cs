@@ -9,20 +9,22 @@ public static class ResourceData {
 	/// return null.
 	/// </summary>
 	private static void GetArrayFromCharacterResouces(string arrayForKey, ref IntPtr buffer, ref int bufferSize){
+		ResourceDataPlugin.GetArray("Character Resource", arrayForKey, ref buffer, ref bufferSize);
 	}
 	private static void GetArrayFromStageResouces(string arrayForKey, ref IntPtr buffer, ref int bufferSize){
+		ResourceDataPlugin.GetArray("Stage Resource", arrayForKey, ref buffer, ref bufferSize);
 	}
 	private static string GetFromCharacterResources(string characterKey, string subKey){
-		return string.Empty;
+		return ResourceDataPlugin.GetString("Character Resource", characterKey, subKey);
 	}
 	private static string GetFromDanceResources(string danceKey, string subKey){
-		return string.Empty;
+		return ResourceDataPlugin.GetString("Dance Resource", danceKey, subKey);
 	}
 	private static string GetFromStageResources(string stageKey, string subKey){
-		return string.Empty;
+		return ResourceDataPlugin.GetString("Stage Resource", stageKey, subKey);
 	}
 	private static int GetIntFromStageResources(string stageKey, string subKey){
-		return 0;
+		return ResourceDataPlugin.GetInt("Stage Resource", stageKey, subKey);
 	}
 
 	private static string[] GetResourceData(IntPtr buffer, int bufferSize){

@@ -1,0 +1,7 @@
+public class AppSystemUtlity
+{
+	public static string getAppVersion()
+	{
+		return BuildInformation.Load();
+	}
+}

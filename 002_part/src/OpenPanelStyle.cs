@@ -1,0 +1,1 @@
+public enum OpenPanelStyle { File, Folder, }
