@@ -61,8 +61,8 @@ public static class Program
 				case "touch": Player.Touch(new Vector2(Screen.width / 2f, Screen.height / 2f)); Player.Step(); break;
 				case "click": Find(arg)?.SendMessage("OnClick"); Player.Step(); break;
 				case "drag":
-					string[] d = arg.Split(' ');
-					Find(d[0])?.SendMessage("OnDrag", new Vector2(F(d[1]), 0f)); Player.Step(); break;
+					int k = arg.LastIndexOf(' ');
+					Find(arg.Substring(0, k))?.SendMessage("OnDrag", new Vector2(F(arg.Substring(k + 1)), 0f)); Player.Step(); break;
 				case "key": Player.PressKey(Enum.Parse<KeyCode>(arg, true)); Player.Step(); break;
 				case "accel":
 					float[] a = arg.Split(' ').Select(F).ToArray();
@@ -95,22 +95,34 @@ public static class Program
 	}
 
 	// The engine keeps its scene list internal; the dump reads it as an editor's hierarchy view would.
+	// The engine keeps its scene list internal; the dump reads it as an editor's hierarchy view would.
 	static void Dump()
 	{
 		var all = (List<GameObject>)typeof(Player).GetField("Objects", BindingFlags.NonPublic | BindingFlags.Static).GetValue(null);
-		foreach (GameObject go in all.ToArray())
-			if (go.transform.parent == null) Dump(go.transform, "");
+		Console.Write(Lines(all.Where(go => go.transform.parent == null).Select(go => go.transform), ""));
 	}
 
-	static void Dump(Transform t, string indent)
+	// Active objects with their label text, sprite name and a zero alpha; runs of equal siblings once, counted.
+	static string Lines(IEnumerable<Transform> list, string indent)
 	{
-		if (!t.gameObject.activeSelf) return;
+		var blocks = list.Where(t => t.gameObject.activeSelf).Select(t => Line(t, indent)).ToList();
+		string all = "";
+		for (int i = 0, n; i < blocks.Count; i += n)
+		{
+			for (n = 1; i + n < blocks.Count && blocks[i + n] == blocks[i]; n++) { }
+			all += n > 1 ? blocks[i].Insert(blocks[i].IndexOf('\n'), " (x" + n + ")") : blocks[i];
+		}
+		return all;
+	}
+
+	static string Line(Transform t, string indent)
+	{
 		UILabel label = t.GetComponent<UILabel>();
 		UISprite sprite = t.GetComponent<UISprite>();
 		UIRect rect = t.GetComponent<UIRect>();
 		bool hidden = rect != null && rect.alpha <= 0f;
-		Console.WriteLine(indent + t.name + (label != null ? " \"" + label.text + "\"" : "") + (sprite != null && sprite.spriteName != null ? " [" + sprite.spriteName + "]" : "")
-			+ (hidden ? " (alpha 0" + (t.childCount > 0 ? ", " + t.childCount + " children not shown)" : ")") : ""));
-		for (int i = 0; i < t.childCount && !hidden; i++) Dump(t.GetChild(i), indent + "  ");
+		string line = indent + t.name + (label != null ? " \"" + label.text + "\"" : "") + (sprite != null && sprite.spriteName != null ? " [" + sprite.spriteName + "]" : "")
+			+ (hidden ? " (alpha 0" + (t.childCount > 0 ? ", " + t.childCount + " children not shown)" : ")") : "") + "\n";
+		return hidden ? line : line + Lines(Enumerable.Range(0, t.childCount).Select(t.GetChild), indent + "  ");
 	}
 }

@@ -195,23 +195,22 @@ public static class Scenes
 		gc.labelComboAlpha = Tween<TweenAlpha>(gc.labelCombo.gameObject, 1, 0);
 
 		gc.bonusUI = Add<UIWidget>("Bonus_Widget", root);
-		gc.bonusUI.alpha = 0;
 		GameObject bonus = gc.bonusUI.gameObject;
 		gc.labelBonus = Label("BonusTime_Label", bonus);
 		gc.labelBonusMultiplier = Label("BonusMultiplier_Label", bonus);
 		GameObject clock = Sprite("BonusClock_Sprite", bonus, atlas, "bonus_clock@2x").gameObject;
-		gc.bonusTimeClockOutInOut = Tween<TweenAlpha>(clock, 1, 1);
+		gc.bonusTimeClockOutInOut = Tween<TweenAlpha>(clock, 0, 1);
 		gc.bonusTimeClockOut = Tween<TweenAlpha>(clock, 1, 0);
 		gc.bonusTimeCounter = Sprite("BonusTimeCounter_Sprite", clock, atlas, "bonus_counter@2x");
 		GameObject txt = Sprite("BonusTime_txt_Sprite", bonus, atlas, "bonus_time_txt@2x").gameObject;
-		gc.bonusTimeTxtOutInOut = Tween<TweenAlpha>(txt, 1, 1);
+		gc.bonusTimeTxtOutInOut = Tween<TweenAlpha>(txt, 0, 1);
 		gc.bonusTimeTxtOut = Tween<TweenAlpha>(txt, 1, 0);
 		gc.bonusTimeTxtSound = txt.AddComponent<UIPlaySoundDelay>();
 		gc.bonusTimeTxtSound.audioClip = gc.bounusSEData.bonusStart;
 		gc.bonusRage = Tween<TweenAlpha>(Sprite("BonusRage_Sprite", bonus, atlas, "bonus_rage@2x").gameObject, 0, 1);
 
 		GameObject aud = Obj("Audience", root, typeof(UIWidget));
-		gc.audienceObjOutInOut = Tween<TweenAlpha>(aud, 1, 1);
+		gc.audienceObjOutInOut = Tween<TweenAlpha>(aud, 0, 1);
 		gc.audienceObjOut = Tween<TweenAlpha>(aud, 1, 0);
 		UIPlaySoundDelay hum = aud.AddComponent<UIPlaySoundDelay>();
 		hum.audioClip = gc.bounusSEData.audienceHum;
@@ -247,7 +246,8 @@ public static class Scenes
 			pads[i].gameObject.AddComponent<OptionTag>().tag = i;
 			sounds[i] = pads[i].gameObject.AddComponent<UIPlaySound>();
 		}
-		foreach (UIWidget w in timing.GetComponentsInChildren<UIWidget>().Concat(effects.GetComponentsInChildren<UIWidget>())) w.alpha = 0;
+		// Hidden until played: the bonus view's parts, the audience, timing texts and effects.
+		foreach (UIWidget w in new[] { clock, txt, aud, gc.bonusRage.gameObject, timing, effects }.SelectMany(o => o.GetComponentsInChildren<UIWidget>())) w.alpha = 0;
 		gc.timingTextRoot = timing.transform;
 		gc.SetTimingText();
 		gc.buttonEffectRoot = effects.transform;

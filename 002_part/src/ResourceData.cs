@@ -5,8 +5,7 @@ using System.Text; // 必要
 
 public static class ResourceData {
 	/// <summary>
-	/// Native hooks with empty bodies here. The buffer stays zero-sized, so the array getters
-	/// return null.
+	/// Native hooks, answered by the device plug-in from the resource tables.
 	/// </summary>
 	private static void GetArrayFromCharacterResouces(string arrayForKey, ref IntPtr buffer, ref int bufferSize){
 		ResourceDataPlugin.GetArray("Character Resource", arrayForKey, ref buffer, ref bufferSize);

@@ -178,8 +178,13 @@ namespace UnityEngine
 		static bool IsSerializable(Type t)
 		{
 			return (t.Attributes & TypeAttributes.Serializable) != 0 && !t.IsAbstract && !t.IsPrimitive && !t.IsEnum && !t.IsGenericType
-				&& !typeof(Object).IsAssignableFrom(t) && !typeof(Delegate).IsAssignableFrom(t) && t.Assembly != typeof(object).Assembly
-				&& (t.IsValueType || t.GetConstructor(Inst, null, Type.EmptyTypes, null) != null);
+				&& !typeof(Object).IsAssignableFrom(t) && !typeof(Delegate).IsAssignableFrom(t) && t.Assembly != typeof(object).Assembly;
+		}
+
+		// Unity's serializer needs no parameterless constructor.
+		static object New(Type t)
+		{
+			return t.IsValueType || t.GetConstructor(Inst, null, Type.EmptyTypes, null) != null ? Activator.CreateInstance(t, true) : System.Runtime.CompilerServices.RuntimeHelpers.GetUninitializedObject(t);
 		}
 
 		// Unity's serializer never leaves strings, arrays, lists or [Serializable] class fields null.
@@ -192,7 +197,7 @@ namespace UnityEngine
 				if (t.IsArray) return Array.CreateInstance(t.GetElementType(), 0);
 				if (IsList(t)) return Activator.CreateInstance(t);
 				if (!IsSerializable(t)) return null;
-				v = Activator.CreateInstance(t, true);
+				v = New(t);
 			}
 			if (IsSerializable(t)) FillFields(v, depth);
 			return v;
@@ -234,7 +239,7 @@ namespace UnityEngine
 			if (t == typeof(Quaternion) && k == JsonValueKind.Array && v.GetArrayLength() == 3)
 				return Quaternion.Euler((Vector3)Convert(v, typeof(Vector3), ctx, depth));
 			if (t.IsInterface || t.IsAbstract || (t.IsClass && !IsSerializable(t))) return null;
-			object o = t == typeof(Color) ? new Color(0, 0, 0, 1) : Activator.CreateInstance(t, true);
+			object o = t == typeof(Color) ? new Color(0, 0, 0, 1) : New(t);
 			if (k == JsonValueKind.Array)
 			{
 				int i = 0;
