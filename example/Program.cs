@@ -34,8 +34,9 @@ public static class Program
 		finally { server.Stop(); }
 	}
 
-	static void Download()
+	public static void Download()
 	{
+		Console.WriteLine("(no downloaded bundles yet: running the boot's download)");
 		Initializer.Initialize();
 		for (int i = 0; i < 300 && !AppServerStatusManager.sharedInstance.isActive(); i++) Player.Step();
 		if (!AppServerStatusManager.sharedInstance.isActive()) return;

@@ -101,8 +101,7 @@ public static class Scenes
 		GameObject top = Root();
 		UIAtlas atlas = Atlas("UICommonAtlas");
 		TitleScene s = Script<TitleScene>();
-		Sprite("Title_Sprite", top, atlas, "title_logo@2x");
-		Label("Title_First_Label", Off(Obj("First_Panel", top, typeof(UIPanel))), "Touch!");
+		Off(Obj("First_Panel", top, typeof(UIPanel)));
 		GameObject get = Off(Sprite("PokeGet_Sprite", top, atlas, "pokeget_bg@2x").gameObject);
 		Button("PokeGetOKBtn_Sprite", get, atlas, null, "btn_ok@2x");
 		Button("buttonStart", top, atlas, s.onStartButton);
@@ -119,7 +118,7 @@ public static class Scenes
 		s.hoopa = Obj("Hoopa", null, typeof(Animator));
 		s.ring = Obj("Ring", null, typeof(Animator));
 		s.zaru = Obj("Zaru", null, typeof(Animator));
-		s.hoopaCall = Label("Lottery_HoopaCall_Label", top, "いでよ！").gameObject;
+		s.hoopaCall = Obj("HoopaCall", null);
 		s.lblPokemon = Label("Lottery_JoinPokemon_Label", top);
 	}
 

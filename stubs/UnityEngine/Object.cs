@@ -7,6 +7,9 @@ namespace UnityEngine
 	public class Object
 	{
 		internal bool mDestroyed;
+		// Player.Reset bumps the generation: every Object made before it then counts as destroyed.
+		internal static int sGeneration;
+		internal readonly int mGeneration = sGeneration;
 		internal string mName = "";
 
 		public string name
@@ -17,7 +20,7 @@ namespace UnityEngine
 
 		public override string ToString() { return name + " (" + GetType().FullName + ")"; }
 
-		static bool IsNull(Object o) { return (object)o == null || o.mDestroyed; }
+		static bool IsNull(Object o) { return (object)o == null || o.mDestroyed || o.mGeneration != sGeneration; }
 		public static implicit operator bool(Object o) { return !IsNull(o); }
 		public static bool operator ==(Object a, Object b)
 		{

@@ -27,6 +27,7 @@ namespace UnityEngine
 		public static void Reset()
 		{
 			foreach (GameObject go in Objects.ToArray()) MarkDestroyed(go);
+			Object.sGeneration++;
 			Objects.Clear();
 			Pending.Clear();
 			Loading = false;
