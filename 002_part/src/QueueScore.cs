@@ -30,7 +30,7 @@ public class QueueScore : QueueBase {
 	/// </summary>
 	private bool[] isDone;
 	/// <summary>
-	/// Indexed by bonus level minus one, so the order must follow BonusLevel after None: the first
+	/// Indexed by bonus level minus one, so the order must follow GameBonusLevel after Normal: the first
 	/// bonus level uses entry 0.
 	/// </summary>
 	public string[] bonusNoteNames = new string[]{
