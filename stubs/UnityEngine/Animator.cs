@@ -69,21 +69,21 @@ namespace UnityEngine
 			public RuntimeAnimatorController.State cur, next, pending;
 			public float t, nt, fade, fadeLen, weight, pendingTime, pendingFade = -1f;
 		}
-		// Play state belongs to this component and controller: a clone or a new controller starts afresh.
+		// Play state for one controller: a new controller starts afresh, and so does a clone, as Instantiate
+		// copies no reference to a class that is not [Serializable] (mRun starts null).
 		class Run
 		{
-			public Animator owner;
 			public RuntimeAnimatorController ctrl;
 			public LayerRun[] layers;
-			public readonly Dictionary<AvatarIKGoal, (Vector3 pos, float pw, Quaternion rot)> ik = new Dictionary<AvatarIKGoal, (Vector3, float, Quaternion)>();
+			public readonly Dictionary<AvatarIKGoal, (Vector3 pos, float pw)> ik = new Dictionary<AvatarIKGoal, (Vector3, float)>();
 		}
 		Run mRun;
 		Run R
 		{
 			get
 			{
-				if (mRun != null && mRun.owner == this && mRun.ctrl == runtimeAnimatorController) return mRun;
-				mRun = new Run { owner = this, ctrl = runtimeAnimatorController };
+				if (mRun != null && mRun.ctrl == runtimeAnimatorController) return mRun;
+				mRun = new Run { ctrl = runtimeAnimatorController };
 				var ls = runtimeAnimatorController != null ? runtimeAnimatorController.layers : new List<RuntimeAnimatorController.Layer>();
 				mRun.layers = ls.ConvertAll(l => new LayerRun { def = l, weight = l.weight, cur = RuntimeAnimatorController.Find(l, l.def) ?? (l.states.Count > 0 ? l.states[0] : null) }).ToArray();
 				return mRun;
@@ -121,13 +121,11 @@ namespace UnityEngine
 		public float GetLayerWeight(int layerIndex) { return L(layerIndex)?.weight ?? 0f; }
 		public void SetLayerWeight(int layerIndex, float weight) { LayerRun l = L(layerIndex); if (l != null && layerIndex > 0) l.weight = weight; }
 
-		(Vector3 pos, float pw, Quaternion rot) IK(AvatarIKGoal g) { return R.ik.TryGetValue(g, out var v) ? v : (Vector3.zero, 0f, Quaternion.identity); }
+		(Vector3 pos, float pw) IK(AvatarIKGoal g) { return R.ik.TryGetValue(g, out var v) ? v : (Vector3.zero, 0f); }
 		public void SetIKPosition(AvatarIKGoal goal, Vector3 goalPosition) { var v = IK(goal); v.pos = goalPosition; R.ik[goal] = v; }
 		public void SetIKPositionWeight(AvatarIKGoal goal, float value) { var v = IK(goal); v.pw = value; R.ik[goal] = v; }
-		public void SetIKRotation(AvatarIKGoal goal, Quaternion goalRotation) { var v = IK(goal); v.rot = goalRotation; R.ik[goal] = v; }
 		public Vector3 GetIKPosition(AvatarIKGoal goal) { return IK(goal).pos; }
 		public float GetIKPositionWeight(AvatarIKGoal goal) { return IK(goal).pw; }
-		public Quaternion GetIKRotation(AvatarIKGoal goal) { return IK(goal).rot; }
 
 		// The descendant transform named after the bone ("Hips", "LeftHand", ...).
 		public Transform GetBoneTransform(HumanBodyBones humanBoneId) { return FindBone(transform, humanBoneId.ToString()); }

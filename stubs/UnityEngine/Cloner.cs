@@ -3,7 +3,6 @@ using System;
 using System.Collections;
 using System.Collections.Generic;
 using System.Reflection;
-using System.Runtime.CompilerServices;
 
 namespace UnityEngine
 {
@@ -40,7 +39,6 @@ namespace UnityEngine
 			made.Add(go);
 			go.mActive = src.mActive;
 			go.tag = src.tag;
-			go.layer = src.layer;
 			map[src] = go;
 			map[src.transform] = go.transform;
 			go.transform.localPosition = src.transform.localPosition;
@@ -50,8 +48,7 @@ namespace UnityEngine
 				if (!(c is Transform) && !c.mDestroyed)
 				{
 					var copy = (Component)Activator.CreateInstance(c.GetType(), true);
-					copy.mGameObject = go;
-					go.mComponents.Add(copy);
+					go.Attach(copy);
 					map[c] = copy;
 				}
 			for (int i = 0; i < src.transform.childCount; i++)
@@ -75,7 +72,7 @@ namespace UnityEngine
 		static bool Copyable(Type t)
 		{
 			return t.IsValueType || t == typeof(string) || typeof(Object).IsAssignableFrom(t) || t.IsArray
-				|| t.IsGenericType && t.GetGenericTypeDefinition() == typeof(List<>)
+				|| AssetReader.IsList(t)
 				|| t.IsSerializable && t.Assembly != typeof(object).Assembly;
 		}
 
@@ -96,9 +93,7 @@ namespace UnityEngine
 				foreach (object e in list) copy.Add(Value(e, map, depth + 1));
 				return copy;
 			}
-			Type type = v.GetType();
-			object obj = type.GetConstructor(Flags & ~BindingFlags.DeclaredOnly, null, Type.EmptyTypes, null) != null
-				? Activator.CreateInstance(type, true) : RuntimeHelpers.GetUninitializedObject(type);
+			object obj = AssetReader.New(v.GetType());
 			CopyFields(v, obj, map, depth + 1);
 			return obj;
 		}

@@ -13,7 +13,6 @@ namespace UnityEngine
 
 		public Component GetComponent(Type type) { return mGameObject.GetComponent(type); }
 		public T GetComponent<T>() { return mGameObject.GetComponent<T>(); }
-		public Component GetComponent(string type) { return mGameObject.GetComponent(type); }
 		public T[] GetComponents<T>() { return mGameObject.GetComponents<T>(); }
 		public T[] GetComponentsInChildren<T>(bool includeInactive = false) { return mGameObject.GetComponentsInChildren<T>(includeInactive); }
 		public T GetComponentInChildren<T>(bool includeInactive = false) { return mGameObject.GetComponentInChildren<T>(includeInactive); }

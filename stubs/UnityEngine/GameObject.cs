@@ -26,7 +26,6 @@ namespace UnityEngine
 		public Transform transform { get { return mTransform; } }
 		public GameObject gameObject { get { return this; } }
 		public string tag { get; set; } = "Untagged";
-		public int layer { get; set; }
 
 		public bool activeSelf { get { return mActive; } }
 		public bool activeInHierarchy
@@ -40,11 +39,10 @@ namespace UnityEngine
 			if (mActive == value) return;
 			bool was = Live;
 			mActive = value;
-			if (!was && Live) LifeCycle.Activate(this);
-			else if (was && !Live) LifeCycle.Deactivate(this);
+			LifeCycle.Sync(this, was);
 		}
 
-		void Attach(Component c) { c.mGameObject = this; mComponents.Add(c); }
+		internal void Attach(Component c) { c.mGameObject = this; mComponents.Add(c); }
 
 		public T AddComponent<T>() where T : Component { return (T)AddComponent(typeof(T)); }
 		public Component AddComponent(Type type)
@@ -63,11 +61,6 @@ namespace UnityEngine
 			return null;
 		}
 		public T GetComponent<T>() { return (T)(object)GetComponent(typeof(T)); }
-		public Component GetComponent(string type)
-		{
-			foreach (Component c in mComponents) if (c.GetType().Name == type && !c.mDestroyed) return c;
-			return null;
-		}
 		public T[] GetComponents<T>()
 		{
 			var list = new List<T>();

@@ -10,13 +10,11 @@ namespace UnityEngine
 		internal static Vector3 sAcceleration;
 		static Touch[] sTouches = new Touch[0];
 		static HashSet<KeyCode> sKeys = new HashSet<KeyCode>(), sKeysUp = new HashSet<KeyCode>();
-		static Vector3 sMouse;
 
 		internal static void BeginFrame()
 		{
 			sTouches = sNextTouches.ToArray();
 			sNextTouches.Clear();
-			if (sTouches.Length > 0) sMouse = sTouches[0].position;
 			sKeysUp = sKeys;
 			sKeys = new HashSet<KeyCode>(sNextKeys);
 			sNextKeys.Clear();
@@ -29,7 +27,7 @@ namespace UnityEngine
 			sTouches = new Touch[0];
 			sKeys = new HashSet<KeyCode>();
 			sKeysUp = new HashSet<KeyCode>();
-			sMouse = sAcceleration = Vector3.zero;
+			sAcceleration = Vector3.zero;
 		}
 
 		public static bool GetKey(KeyCode key) { return sKeys.Contains(key); }
@@ -38,12 +36,6 @@ namespace UnityEngine
 
 		public static int touchCount { get { return sTouches.Length; } }
 		public static Touch[] touches { get { return (Touch[])sTouches.Clone(); } }
-		public static Touch GetTouch(int index) { return sTouches[index]; }
-		public static Vector3 mousePosition { get { return sMouse; } }
-		public static bool GetMouseButtonDown(int button)
-		{
-			return button == 0 && System.Array.Exists(sTouches, t => t.phase == TouchPhase.Began);
-		}
 
 		public static Vector3 acceleration { get { return sAcceleration; } }
 		public static int accelerationEventCount { get { return sAcceleration == Vector3.zero ? 0 : 1; } }

@@ -67,7 +67,19 @@ namespace UnityEngine
 			if (!mb.mAwoken) { mb.mAwoken = true; Call(mb, "Awake"); }
 			if (mb.mDestroyed || !mb.mGameObject.Live) return;
 			if (mb.enabled && !mb.mRunning) { mb.mRunning = true; Call(mb, "OnEnable"); }
-			else if (!mb.enabled && mb.mRunning) { mb.mRunning = false; Call(mb, "OnDisable"); }
+			else if (!mb.enabled) Disable(mb);
+		}
+
+		internal static void Disable(MonoBehaviour mb)
+		{
+			if (mb.mRunning) { mb.mRunning = false; Call(mb, "OnDisable"); }
+		}
+
+		// Wakes or puts to sleep an object whose liveness may have changed from `was`.
+		internal static void Sync(GameObject go, bool was)
+		{
+			if (!was && go.Live) Activate(go);
+			else if (was && !go.Live) Deactivate(go);
 		}
 
 		internal static void Activate(GameObject go)
@@ -83,7 +95,7 @@ namespace UnityEngine
 			foreach (Component c in go.mComponents.ToArray())
 				if (c is MonoBehaviour mb)
 				{
-					if (mb.mRunning) { mb.mRunning = false; Call(mb, "OnDisable"); }
+					Disable(mb);
 					Coroutine.StopAll(mb);
 				}
 			foreach (Transform t in go.transform.Children())
@@ -99,12 +111,6 @@ namespace UnityEngine
 					foreach (Component c in go.mComponents)
 						if (c is MonoBehaviour mb && mb.mRunning) list.Add(mb);
 			return list;
-		}
-
-		internal static void CallAll(string name)
-		{
-			foreach (MonoBehaviour mb in Running())
-				if (mb.mRunning && !mb.mDestroyed && mb.mGameObject.Live) Call(mb, name);
 		}
 	}
 }

@@ -46,9 +46,7 @@ namespace UnityEngine
 		public static Object FindObjectOfType(Type type)
 		{
 			foreach (GameObject go in Player.Objects)
-				if (go.activeInHierarchy)
-					foreach (Component c in go.mComponents)
-						if (type.IsInstanceOfType(c) && !c.mDestroyed) return c;
+				if (go.activeInHierarchy && go.GetComponent(type) is Component c) return c;
 			return null;
 		}
 		public static T FindObjectOfType<T>() where T : Object { return (T)FindObjectOfType(typeof(T)); }

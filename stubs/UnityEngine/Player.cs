@@ -19,14 +19,14 @@ namespace UnityEngine
 
 		public static List<string> OpenedUrls { get; } = new List<string>();
 		public static string ResourcesPath { get; set; } = DefaultResourcesPath;
-		public static string PersistentDataPath { get { return Application.persistentDataPath; } set { Application.sPersistentDataPath = value; } }
+		public static string PersistentDataPath { get { return Application.persistentDataPath; } set { Application.sPersistentDataPath = value; PlayerPrefs.ResetState(); } }
 		public static Vector3 Acceleration { get { return Input.sAcceleration; } set { Input.sAcceleration = value; } }
 
 		static string DefaultResourcesPath { get { return Path.Combine(AppContext.BaseDirectory, "Resources"); } }
 
 		public static void Reset()
 		{
-			foreach (GameObject go in Objects.ToArray()) MarkDestroyed(go);
+			foreach (GameObject go in Objects.ToArray()) if (!go.mDestroyed) MarkDestroyed(go);
 			Object.sGeneration++;
 			Objects.Clear();
 			Pending.Clear();
@@ -186,7 +186,7 @@ namespace UnityEngine
 		{
 			if (c is MonoBehaviour mb)
 			{
-				if (mb.mRunning) { mb.mRunning = false; LifeCycle.Call(mb, "OnDisable"); }
+				LifeCycle.Disable(mb);
 				if (mb.mAwoken) LifeCycle.Call(mb, "OnDestroy");
 				Coroutine.StopAll(mb);
 			}

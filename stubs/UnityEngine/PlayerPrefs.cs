@@ -8,18 +8,17 @@ namespace UnityEngine
 	public static class PlayerPrefs
 	{
 		static Dictionary<string, JsonElement> sPrefs;
-		static string sFile;
 
 		static string FilePath { get { return Path.Combine(Application.persistentDataPath, "PlayerPrefs.json"); } }
 
-		// Values are stored as {"key": {"int"|"float"|"string": value}} so each keeps its kind.
+		// Values are stored as {"key": {"int"|"string": value}} so each keeps its kind.
 		static Dictionary<string, JsonElement> Prefs
 		{
 			get
 			{
-				if (sPrefs != null && sFile == FilePath) return sPrefs;
-				sFile = FilePath;
-				sPrefs = File.Exists(sFile) ? JsonSerializer.Deserialize<Dictionary<string, JsonElement>>(File.ReadAllText(sFile)) : new Dictionary<string, JsonElement>();
+				if (sPrefs != null) return sPrefs;
+				string file = FilePath;
+				sPrefs = File.Exists(file) ? JsonSerializer.Deserialize<Dictionary<string, JsonElement>>(File.ReadAllText(file)) : new Dictionary<string, JsonElement>();
 				return sPrefs;
 			}
 		}
@@ -36,22 +35,18 @@ namespace UnityEngine
 		}
 
 		public static void SetInt(string key, int value) { Set(key, "int", value); }
-		public static void SetFloat(string key, float value) { Set(key, "float", value); }
 		public static void SetString(string key, string value) { Set(key, "string", value ?? ""); }
 		public static int GetInt(string key, int defaultValue = 0) { return TryGet(key, "int", out JsonElement v) ? v.GetInt32() : defaultValue; }
-		public static float GetFloat(string key, float defaultValue = 0f) { return TryGet(key, "float", out JsonElement v) ? v.GetSingle() : defaultValue; }
 		public static string GetString(string key, string defaultValue = "") { return TryGet(key, "string", out JsonElement v) ? v.GetString() : defaultValue; }
-		public static bool HasKey(string key) { return Prefs.ContainsKey(key); }
-		public static void DeleteKey(string key) { if (Prefs.Remove(key)) Save(); }
 		public static void DeleteAll() { Prefs.Clear(); Save(); }
 
 		// Every change is written at once, so nothing is lost if the host stops without Save.
 		public static void Save()
 		{
-			Directory.CreateDirectory(Path.GetDirectoryName(FilePath));
 			File.WriteAllText(FilePath, JsonSerializer.Serialize(Prefs));
 		}
 
+		// Called when the path changes (and on Player.Reset): the next access reads the new folder's file.
 		internal static void ResetState() { sPrefs = null; }
 	}
 }

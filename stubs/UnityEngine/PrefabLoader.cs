@@ -100,7 +100,8 @@ namespace UnityEngine
 						if (!r.Name.StartsWith("System") && !r.Name.StartsWith("Microsoft") && r.Name != "netstandard")
 							try { Assembly.Load(r); } catch (Exception) { }
 			}
-			return null;
+			// Remembered, so a later miss does not load the references again.
+			return sTypes[name] = null;
 		}
 
 		static GameObject MakePrefab(JsonElement j, string fileName, AssetBundle bundle)
@@ -117,14 +118,12 @@ namespace UnityEngine
 		static GameObject Node(JsonElement j, Transform parent, string fallback, List<(object, JsonElement)> comps, List<GameObject> inactive)
 		{
 			GameObject go = GameObject.CreateAsset(j.TryGetProperty("name", out JsonElement n) ? n.GetString() : fallback);
-			Player.Pending.Remove(go);
 			Transform t = go.transform;
 			if (parent != null) t.SetParent(parent, false);
 			if (j.TryGetProperty("position", out JsonElement v)) t.localPosition = (Vector3)Convert(v, typeof(Vector3), null, 0);
 			if (j.TryGetProperty("rotation", out v)) t.localRotation = Quaternion.Euler((Vector3)Convert(v, typeof(Vector3), null, 0));
 			if (j.TryGetProperty("scale", out v)) t.localScale = (Vector3)Convert(v, typeof(Vector3), null, 0);
 			if (j.TryGetProperty("tag", out v)) go.tag = v.GetString();
-			if (j.TryGetProperty("layer", out v)) go.layer = v.GetInt32();
 			if (j.TryGetProperty("active", out v) && v.ValueKind == JsonValueKind.False) inactive.Add(go);
 			if (j.TryGetProperty("components", out v))
 				foreach (JsonElement cj in v.EnumerateArray())
@@ -174,7 +173,7 @@ namespace UnityEngine
 			FillFields(o, depth);
 		}
 
-		static bool IsList(Type t) { return t.IsGenericType && t.GetGenericTypeDefinition() == typeof(List<>); }
+		internal static bool IsList(Type t) { return t.IsGenericType && t.GetGenericTypeDefinition() == typeof(List<>); }
 		static bool IsSerializable(Type t)
 		{
 			return (t.Attributes & TypeAttributes.Serializable) != 0 && !t.IsAbstract && !t.IsPrimitive && !t.IsEnum && !t.IsGenericType
@@ -182,7 +181,7 @@ namespace UnityEngine
 		}
 
 		// Unity's serializer needs no parameterless constructor.
-		static object New(Type t)
+		internal static object New(Type t)
 		{
 			return t.IsValueType || t.GetConstructor(Inst, null, Type.EmptyTypes, null) != null ? Activator.CreateInstance(t, true) : System.Runtime.CompilerServices.RuntimeHelpers.GetUninitializedObject(t);
 		}

@@ -46,7 +46,6 @@ namespace UnityEngine
 		public void SetTextureOffset(string name, Vector2 value) { mOffsets[name] = value; }
 		public Color color { get { return GetColor("_Color"); } set { SetColor("_Color", value); } }
 		public Texture mainTexture { get { return GetTexture("_MainTex"); } set { SetTexture("_MainTex", value); } }
-		public Vector2 mainTextureOffset { get { return GetTextureOffset("_MainTex"); } set { SetTextureOffset("_MainTex", value); } }
 	}
 
 	public class Renderer : Component

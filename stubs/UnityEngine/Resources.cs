@@ -11,11 +11,15 @@ namespace UnityEngine
 	public static class Resources
 	{
 		static readonly Dictionary<string, Object> sCache = new Dictionary<string, Object>();
+		// The file each look-up found, so a repeated Load does not list the folder again.
+		static readonly Dictionary<(string, string, Type), string> sFound = new Dictionary<(string, string, Type), string>();
 
 		public static Object Load(string path) { return Load(path, typeof(Object)); }
 		public static T Load<T>(string path) where T : Object { return Load(path, typeof(T)) as T; }
 		public static Object Load(string path, Type type)
 		{
+			var key = (Player.ResourcesPath, path, type);
+			if (sFound.TryGetValue(key, out string file)) return Read(file, type);
 			string dir = Path.Combine(Player.ResourcesPath, Path.GetDirectoryName(path) ?? ""), name = Path.GetFileName(path);
 			if (!Directory.Exists(dir)) return null;
 			string[] files = Directory.GetFiles(dir);
@@ -24,18 +28,20 @@ namespace UnityEngine
 			foreach (StringComparison cmp in new[] { StringComparison.Ordinal, StringComparison.OrdinalIgnoreCase })
 				foreach (string f in files)
 					if (string.Equals(Path.GetFileNameWithoutExtension(f), name, cmp) && AssetReader.Fits(f, type))
-						return AssetReader.Get(sCache, f, () => File.ReadAllBytes(f), type, null);
+						return Read(sFound[key] = f, type);
 			return null;
 		}
+		static Object Read(string file, Type type) { return AssetReader.Get(sCache, file, () => File.ReadAllBytes(file), type, null); }
 		public static void UnloadUnusedAssets() { }
-		internal static void ResetState() { sCache.Clear(); }
+		internal static void ResetState() { sCache.Clear(); sFound.Clear(); }
 	}
 
 	public class TextAsset : Object
 	{
 		internal byte[] mBytes = new byte[0];
 		public byte[] bytes { get { return mBytes; } }
-		public string text { get { return new UTF8Encoding(false).GetString(mBytes).TrimStart('\uFEFF'); } }
+		public string text { get { return Decode(mBytes); } }
+		internal static string Decode(byte[] data) { return new UTF8Encoding(false).GetString(data).TrimStart('\uFEFF'); }
 		public override string ToString() { return text; }
 	}
 

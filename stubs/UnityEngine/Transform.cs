@@ -25,8 +25,9 @@ namespace UnityEngine
 			if (p == mParent) return;
 			GameObject go = gameObject;
 			bool was = go.Live;
-			Vector3 pos = position, scale = lossyScale;
-			Quaternion rot = rotation;
+			Vector3 pos = Vector3.zero, scale = Vector3.one;
+			Quaternion rot = Quaternion.identity;
+			if (worldPositionStays) { pos = position; scale = lossyScale; rot = rotation; }
 			if (mParent != null) mParent.mChildren.Remove(this);
 			mParent = p;
 			if (p != null) p.mChildren.Add(this);
@@ -37,8 +38,7 @@ namespace UnityEngine
 				Vector3 ps = p == null ? Vector3.one : p.lossyScale;
 				mScale = new Vector3(Div(scale.x, ps.x), Div(scale.y, ps.y), Div(scale.z, ps.z));
 			}
-			if (!was && go.Live) LifeCycle.Activate(go);
-			else if (was && !go.Live) LifeCycle.Deactivate(go);
+			LifeCycle.Sync(go, was);
 		}
 
 		public void DetachChildren()
@@ -49,7 +49,6 @@ namespace UnityEngine
 		public Vector3 localPosition { get { return mPosition; } set { mPosition = value; } }
 		public Quaternion localRotation { get { return mRotation; } set { mRotation = value; } }
 		public Vector3 localScale { get { return mScale; } set { mScale = value; } }
-		public Vector3 localEulerAngles { get { return mRotation.eulerAngles; } set { mRotation = Quaternion.Euler(value); } }
 
 		public Vector3 position
 		{

@@ -3,7 +3,6 @@ using System;
 using System.Collections;
 using System.Collections.Generic;
 using System.Net.Http;
-using System.Text;
 using System.Threading.Tasks;
 
 namespace UnityEngine
@@ -66,7 +65,7 @@ namespace UnityEngine
 		public override bool keepWaiting { get { return !isDone; } }
 		public string error { get { return isDone ? mError : null; } }
 		public byte[] bytes { get { return isDone ? mBytes : new byte[0]; } }
-		public string text { get { return isDone ? new UTF8Encoding(false).GetString(mBytes).TrimStart('\uFEFF') : ""; } }
+		public string text { get { return isDone ? TextAsset.Decode(mBytes) : ""; } }
 
 		public void Dispose() { }
 	}
