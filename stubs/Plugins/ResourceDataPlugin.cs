@@ -9,11 +9,20 @@ using UnityEngine;
 public static class ResourceDataPlugin
 {
 	static IntPtr mBuffer;
+	static TextAsset mAsset;
+	static JsonDocument mDocument;
 
+	// Parsed again only when Resources hands out another asset (after a reset or a new folder).
 	static JsonElement Table(string table)
 	{
 		TextAsset asset = Resources.Load("Data/Resource00-Res") as TextAsset;
-		return JsonDocument.Parse(asset.text).RootElement.GetProperty(table);
+		if (!ReferenceEquals(asset, mAsset))
+		{
+			mAsset = asset;
+			if (mDocument != null) mDocument.Dispose();
+			mDocument = JsonDocument.Parse(asset.text);
+		}
+		return mDocument.RootElement.GetProperty(table);
 	}
 
 	static bool Find(string table, string key, string subKey, out JsonElement value)
