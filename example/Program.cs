@@ -26,7 +26,11 @@ public static class Program
 			Scenes.RegisterAll();
 			// The boot (Main) downloads the bundles, but now stops at the service-closed dialog: a start
 			// past it runs the boot's own download once when this data folder has none yet.
-			if (scene != "Main" && !Directory.Exists(Path.Combine(data, "AssetBundles"))) Download();
+			if (scene != "Main" && !Directory.Exists(Path.Combine(data, "AssetBundles")))
+			{
+				Console.WriteLine("(no downloaded bundles yet: running the boot's download)");
+				Download();
+			}
 			Player.LoadScene(scene);
 			string line;
 			while ((line = Console.ReadLine()) != null && Command(line.Trim())) { }
@@ -36,13 +40,12 @@ public static class Program
 
 	public static void Download()
 	{
-		Console.WriteLine("(no downloaded bundles yet: running the boot's download)");
 		Initializer.Initialize();
 		for (int i = 0; i < 300 && !AppServerStatusManager.sharedInstance.isActive(); i++) Player.Step();
 		if (!AppServerStatusManager.sharedInstance.isActive()) return;
 		AssetBundleLoadManager abm = AssetBundleLoadManager.sharedInstance;
 		abm.StartCoroutine(abm.StartDownload());
-		for (int i = 0; i < 3000 && abm.DownloadProgress < 1f; i++) Player.Step();
+		for (int i = 0; i < 900 && abm.DownloadProgress < 1f; i++) Player.Step();
 	}
 
 	static float F(string s) { return float.Parse(s, CultureInfo.InvariantCulture); }
@@ -95,7 +98,6 @@ public static class Program
 		return go;
 	}
 
-	// The engine keeps its scene list internal; the dump reads it as an editor's hierarchy view would.
 	// The engine keeps its scene list internal; the dump reads it as an editor's hierarchy view would.
 	static void Dump()
 	{

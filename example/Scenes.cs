@@ -68,7 +68,7 @@ public static class Scenes
 		return a;
 	}
 
-	static Material Mat(string name)
+	public static Material Mat(string name)
 	{
 		Material m = (Material)Activator.CreateInstance(typeof(Material), true);
 		m.name = name;
@@ -77,12 +77,19 @@ public static class Scenes
 
 	static AudioClip Clip(string path) { return Resources.Load<AudioClip>("Sound/" + path); }
 
-	static T Tween<T>(GameObject go, float from, float to, float duration = 0.5f) where T : UITweener
+	static T Tween<T>(GameObject go, float duration) where T : UITweener
 	{
 		T t = go.AddComponent<T>();
 		t.duration = duration;
 		t.enabled = false;
-		if (t is TweenAlpha ta) { ta.from = from; ta.to = to; }
+		return t;
+	}
+
+	static TweenAlpha Fade(GameObject go, float from, float to, float duration = 0.5f)
+	{
+		TweenAlpha t = Tween<TweenAlpha>(go, duration);
+		t.from = from;
+		t.to = to;
 		return t;
 	}
 
@@ -181,36 +188,36 @@ public static class Scenes
 		gc.bounusSEData = new BounusSEData { comboFull = Clip("SE/" + SoundDefine.GAME_FULL_01), bonusStart = Clip("SE/" + SoundDefine.GAME_BONUS_01), audienceHum = Clip("SE/" + SoundDefine.GAME_GAYA_01) };
 
 		GameObject header = Obj("Header_Panel", root, typeof(UIPanel));
-		gc.headerObjInOutIn = Tween<TweenAlpha>(header, 1, 1);
-		gc.headerObjOut = Tween<TweenAlpha>(header, 1, 0);
+		gc.headerObjInOutIn = Fade(header, 1, 1);
+		gc.headerObjOut = Fade(header, 1, 0);
 		gc.labelScore = Label("Score_Label", header, "0");
-		gc.scoreTxtOut = Tween<TweenAlpha>(gc.labelScore.gameObject, 1, 0);
+		gc.scoreTxtOut = Fade(gc.labelScore.gameObject, 1, 0);
 		gc.comboBar = Add<UIProgressBar>("ComboBar", header);
 		Sprite("ComboBar_Sprite", gc.comboBar.gameObject, atlas, "combo_bar@2x");
 		gc.labelCombo = Label("Combo_Label", root);
-		gc.labelComboPosition = Tween<TweenPosition>(gc.labelCombo.gameObject, 0, 0, 0.2f);
+		gc.labelComboPosition = Tween<TweenPosition>(gc.labelCombo.gameObject, 0.2f);
 		gc.labelComboPosition.from = new Vector3(-294, 300, 0);
 		gc.labelComboPosition.to = new Vector3(-236, 300, 0);
-		gc.labelComboAlpha = Tween<TweenAlpha>(gc.labelCombo.gameObject, 1, 0);
+		gc.labelComboAlpha = Fade(gc.labelCombo.gameObject, 1, 0);
 
 		gc.bonusUI = Add<UIWidget>("Bonus_Widget", root);
 		GameObject bonus = gc.bonusUI.gameObject;
 		gc.labelBonus = Label("BonusTime_Label", bonus);
 		gc.labelBonusMultiplier = Label("BonusMultiplier_Label", bonus);
 		GameObject clock = Sprite("BonusClock_Sprite", bonus, atlas, "bonus_clock@2x").gameObject;
-		gc.bonusTimeClockOutInOut = Tween<TweenAlpha>(clock, 0, 1);
-		gc.bonusTimeClockOut = Tween<TweenAlpha>(clock, 1, 0);
+		gc.bonusTimeClockOutInOut = Fade(clock, 0, 1);
+		gc.bonusTimeClockOut = Fade(clock, 1, 0);
 		gc.bonusTimeCounter = Sprite("BonusTimeCounter_Sprite", clock, atlas, "bonus_counter@2x");
 		GameObject txt = Sprite("BonusTime_txt_Sprite", bonus, atlas, "bonus_time_txt@2x").gameObject;
-		gc.bonusTimeTxtOutInOut = Tween<TweenAlpha>(txt, 0, 1);
-		gc.bonusTimeTxtOut = Tween<TweenAlpha>(txt, 1, 0);
+		gc.bonusTimeTxtOutInOut = Fade(txt, 0, 1);
+		gc.bonusTimeTxtOut = Fade(txt, 1, 0);
 		gc.bonusTimeTxtSound = txt.AddComponent<UIPlaySoundDelay>();
 		gc.bonusTimeTxtSound.audioClip = gc.bounusSEData.bonusStart;
-		gc.bonusRage = Tween<TweenAlpha>(Sprite("BonusRage_Sprite", bonus, atlas, "bonus_rage@2x").gameObject, 0, 1);
+		gc.bonusRage = Fade(Sprite("BonusRage_Sprite", bonus, atlas, "bonus_rage@2x").gameObject, 0, 1);
 
 		GameObject aud = Obj("Audience", root, typeof(UIWidget));
-		gc.audienceObjOutInOut = Tween<TweenAlpha>(aud, 0, 1);
-		gc.audienceObjOut = Tween<TweenAlpha>(aud, 1, 0);
+		gc.audienceObjOutInOut = Fade(aud, 0, 1);
+		gc.audienceObjOut = Fade(aud, 1, 0);
 		UIPlaySoundDelay hum = aud.AddComponent<UIPlaySoundDelay>();
 		hum.audioClip = gc.bounusSEData.audienceHum;
 		hum.delay = 0.5f;
@@ -232,9 +239,9 @@ public static class Scenes
 			string lane = lanes[i];
 			GameObject t = Obj(lane, timing), e = Obj(lane, effects);
 			foreach (string g in new[] { "bad", "good", "verygood", "excellent" })
-				Tween<TweenAlpha>(Sprite(lane + "_" + g, t, atlas, "txt_" + g + "@2x").gameObject, 1, 0);
+				Fade(Sprite(lane + "_" + g, t, atlas, "txt_" + g + "@2x").gameObject, 1, 0);
 			foreach (string g in gc.buttonEffectWords1.Replace("^", "").Split(','))
-				Tween<TweenAlpha>(Sprite(g, e, atlas, "effect_" + lane + "_" + g + "@2x").gameObject, 1, 0).gameObject.AddComponent<PlayUIEffects>();
+				Fade(Sprite(g, e, atlas, "effect_" + lane + "_" + g + "@2x").gameObject, 1, 0).gameObject.AddComponent<PlayUIEffects>();
 			UIWidget anchor = Add<UIWidget>("Lane_" + lane, root);
 			anchor.transform.localPosition = new Vector3((i - 1) * 200, -400, 0);
 			UISprite note = Sprite("Note_" + lane, prefabs, atlas, "Note_" + lane + "@2x");

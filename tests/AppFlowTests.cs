@@ -11,8 +11,6 @@ public abstract class AppHost : Host
 {
 	protected static AppDataManager App { get { return AppDataManager.sharedInstance; } }
 
-	protected static bool Shown(string name) { return GameObject.Find(name) != null; }
-
 	// Loads a scene and runs its Start, then frames until the object named is shown.
 	protected static void Enter(string scene, string shown)
 	{
@@ -28,21 +26,7 @@ public abstract class AppHost : Host
 		return RunUntil(() => { if (done()) return true; Player.Touch(new Vector2(360, 640)); return false; }, seconds);
 	}
 
-	// The boot's steps behind the closing-date check: the managers and the server settings.
-	protected static void Boot()
-	{
-		Initializer.Initialize();
-		Assert.True(RunUntil(() => AppServerStatusManager.sharedInstance.isActive()));
-	}
-
-	// The boot's own download (as example/Program.cs does it), for scenes started behind the closing-date check.
-	protected static void Download()
-	{
-		Boot();
-		AssetBundleLoadManager abm = AssetBundleLoadManager.sharedInstance;
-		abm.StartCoroutine(abm.StartDownload());
-		Assert.True(RunUntil(() => abm.DownloadProgress >= 1f, 30f));
-	}
+	protected static bool WebViewShown() { return UniWebView.current != null && UniWebView.current.isShowing; }
 
 	protected static IDictionary<string, object> Char(string key) { return Resource00.sharedInstance.getResourceDictionary("Character Resource", key); }
 
@@ -70,13 +54,6 @@ public abstract class AppHost : Host
 		Player.Step();
 	}
 
-	// A new launch on the same save folder.
-	protected void Relaunch()
-	{
-		Player.Reset();
-		Player.PersistentDataPath = data;
-		Scenes.RegisterAll();
-	}
 
 	// A returning player's save (first play done, these characters open, the first one chosen), then a new launch.
 	protected void Returning(params string[] opened)
@@ -113,9 +90,8 @@ public class AppFlowTests : AppHost
 	[Fact]
 	public void Job02_ServerSettings()
 	{
-		Initializer.Initialize();
+		Boot();
 		AppServerStatusManager st = AppServerStatusManager.sharedInstance;
-		Assert.True(RunUntil(st.isActive));
 		Assert.Contains("GET /documents/Android_1.0.0/AppData_Android.json", server.Requests);
 		Assert.Equal(server.BaseUrl, st.getUserServerURL());
 		Assert.Equal(server.BaseUrl + "/pages/info.html", st.getWebViewURL());
@@ -155,7 +131,7 @@ public class AppFlowTests : AppHost
 		Returning("Pikachu0000");
 		server.GrantItem(1, 101);
 		Player.LoadScene("Title");
-		Assert.True(RunUntil(() => UniWebView.current != null && UniWebView.current.isShowing));
+		Assert.True(RunUntil(() => WebViewShown()));
 		Assert.Equal(server.BaseUrl + "/pages/info.html", UniWebView.current.url);
 		Assert.False(Shown("buttonStart") || Shown("buttonLottery") || Shown("buttonOption"));
 		Click("ButtonClose");
@@ -233,7 +209,7 @@ public class AppFlowTests : AppHost
 		foreach (var (button, page) in new[] { ("buttonAgreement", "policy"), ("buttonCopyright", "copyright"), ("buttonInfo", "info") })
 		{
 			Click(button);
-			Assert.True(RunUntil(() => UniWebView.current != null && UniWebView.current.isShowing));
+			Assert.True(RunUntil(() => WebViewShown()));
 			Assert.Equal(server.BaseUrl + "/pages/" + page + ".html", UniWebView.current.url);
 			Click("ButtonClose");
 			Assert.Null(UniWebView.current);
@@ -276,7 +252,7 @@ public class AppFlowTests : AppHost
 		Assert.True(Played("bgm_01", true));
 
 		done = Start(wm, wm.EventShowWebView(server.BaseUrl + "/pages/info.html", true, false));
-		Assert.True(RunUntil(() => UniWebView.current != null && UniWebView.current.isShowing));
+		Assert.True(RunUntil(() => WebViewShown()));
 		Assert.True(UniWebView.current.RequestClose());
 		Assert.True(RunUntil(done));
 		Assert.Null(UniWebView.current);

@@ -1,42 +1,12 @@
 // The rules behind the boot and the menus: server settings, unlocks and nuts, the first draw, save data, title, lottery and tutorial branches.
 using System;
 using System.Collections.Generic;
-using System.IO;
 using System.Linq;
-using System.Net;
-using System.Net.Sockets;
-using System.Text.Json;
-using System.Threading.Tasks;
-using GameServerStub;
 using UnityEngine;
 using Xunit;
 
 public class AppRulesTests : AppHost
 {
-	// Serves the stand-in's settings with one key changed (null: removed) from a second listener on
-	// 127.0.0.1, and points the game at it.
-	HttpListener Settings(string key, object value)
-	{
-		string text = File.ReadAllText(Path.Combine(StubServer.DataPath, "documents", "AppData_Android.json")).Replace("{base}", server.BaseUrl);
-		var json = JsonSerializer.Deserialize<Dictionary<string, object>>(text);
-		if (value == null) json.Remove(key); else json[key] = value;
-		byte[] body = JsonSerializer.SerializeToUtf8Bytes(json);
-		TcpListener probe = new TcpListener(IPAddress.Loopback, 0);
-		probe.Start();
-		string url = "http://127.0.0.1:" + ((IPEndPoint)probe.LocalEndpoint).Port + "/";
-		probe.Stop();
-		HttpListener listener = new HttpListener();
-		listener.Prefixes.Add(url);
-		listener.Start();
-		Task.Run(async () =>
-		{
-			try { for (; ; ) { HttpListenerContext c = await listener.GetContextAsync(); c.Response.OutputStream.Write(body); c.Response.Close(); } }
-			catch (Exception) { }
-		});
-		AppDefine.urlAppDataJson = url + "documents";
-		return listener;
-	}
-
 	[Theory]
 	[InlineData("NowMovieID", 0L, true)]
 	[InlineData("NowMovieID", -1L, false)]
@@ -45,15 +15,13 @@ public class AppRulesTests : AppHost
 	[InlineData("URL InputCode", null, false)]
 	public void ServerSettings_AllNeededKeysValidateOrFail(string key, object value, bool active)
 	{
-		using (Settings(key, value))
-		{
-			Initializer.Initialize();
-			AppServerStatusManager st = AppServerStatusManager.sharedInstance;
-			Assert.True(RunUntil(() => !st.isChecking()));
-			Assert.Equal(active, st.isActive());
-			Player.Run(0.3f);
-			Assert.Equal(active, server.Requests.Contains("POST /api/v1/users/"));
-		}
+		server.SetSetting(key, value);
+		Initializer.Initialize();
+		AppServerStatusManager st = AppServerStatusManager.sharedInstance;
+		Assert.True(RunUntil(() => !st.isChecking()));
+		Assert.Equal(active, st.isActive());
+		Player.Run(0.3f);
+		Assert.Equal(active, server.Requests.Contains("POST /api/v1/users/"));
 	}
 
 	[Fact]
@@ -71,15 +39,11 @@ public class AppRulesTests : AppHost
 	[Fact]
 	public void Options_KeywordButtonHiddenUnlessInputCodeOpen()
 	{
-		using (Settings("Open InputCode", 0L))
-		{
-			Download();
-			Enter("Option", "buttonTitle");
-			Assert.False(Shown("buttonKeyword"));
-		}
+		server.SetSetting("Open InputCode", 0L);
+		Download();
+		Enter("Option", "buttonTitle");
+		Assert.False(Shown("buttonKeyword"));
 	}
-
-	static readonly string[] Odemashi = { "Pikachu0000", "Gekogashira0000", "Harimaron0000", "Luchabull0000", "Maaiika0000", "Sonans0000", "Tairenar0000", "Yancham0000" };
 
 	[Theory]
 	[InlineData(0, 0u, 0u, true)]
@@ -90,7 +54,7 @@ public class AppRulesTests : AppHost
 	[InlineData(8, 99999u, 99999u, false)]
 	public void Unlock_NeededNutsAndLottery(int opened, uint nuts, uint need, bool lottery)
 	{
-		foreach (string key in Odemashi.Take(opened)) App.AddOpenedCharacter(key);
+		Open(opened);
 		App.AddOpenedCharacter("Nyarth0000");
 		App.Nuts = nuts;
 		Assert.Equal(need, App.getNeedNutsNum());
@@ -186,7 +150,7 @@ public class AppRulesTests : AppHost
 	{
 		Player.LoadScene("Title");
 		Player.Step();
-		Assert.True(RunUntil(() => Shown("buttonOption") || UniWebView.current != null && UniWebView.current.isShowing));
+		Assert.True(RunUntil(() => Shown("buttonOption") || WebViewShown()));
 		Assert.Equal(webView, UniWebView.current != null);
 		if (webView) UniWebView.current.RequestClose();
 		Assert.True(RunUntil(() => Shown("buttonOption")));

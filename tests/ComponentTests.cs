@@ -210,8 +210,7 @@ public class ComponentTests : Host
 	{
 		PlayerPrefsX.SetLong("CapturedTicks", 254);
 		Assert.Equal("CF000000ff.png", CapturedInfo.newFileName);
-		Player.Reset();
-		Player.PersistentDataPath = data;
+		Relaunch();
 		Assert.Equal("CF00000100.png", CapturedInfo.newFileName);
 		Assert.Equal(Path.Combine(data, "CF00000100.png"), CapturedInfo.currentAbsolutePath);
 	}
@@ -253,7 +252,7 @@ public class ComponentTests : Host
 	static ConvertRigTarget Target(GameObject d, int index)
 	{
 		var r = Obj("Mesh", d).AddComponent<Renderer>();
-		r.sharedMaterials = new[] { (Material)Activator.CreateInstance(typeof(Material), true), (Material)Activator.CreateInstance(typeof(Material), true) };
+		r.sharedMaterials = new[] { Scenes.Mat("Mesh0"), Scenes.Mat("Mesh1") };
 		return new ConvertRigTarget { renderer = r, index = index };
 	}
 	static Vector2 Offset(ConvertRigTarget t, int index = -1) { return t.renderer.materials[index < 0 ? t.index : index].GetTextureOffset("_MainTex"); }

@@ -10,25 +10,14 @@ public class GameTests : Host
 {
 	static readonly string[] Pads = { "buttonRed", "buttonYellow", "buttonBlue" };
 
-	// The boot's own download of the bundles (as example/Program.cs does), then the Game scene.
+	// The boot's steps, with or without its download of the bundles, then the Game scene.
 	static GameController Game(bool bundles)
 	{
-		Initializer.Initialize();
-		Assert.True(RunUntil(() => AppServerStatusManager.sharedInstance.isActive()));
-		if (bundles)
-		{
-			AssetBundleLoadManager abm = AssetBundleLoadManager.sharedInstance;
-			abm.StartCoroutine(abm.StartDownload());
-			Assert.True(RunUntil(() => abm.DownloadProgress >= 1f, 60));
-		}
+		if (bundles) Download(); else Boot();
 		Player.LoadScene("Game");
 		Player.Step();
 		return GameController.sharedInstance;
 	}
-
-	static readonly string[] Odemashi = { "Pikachu0000", "Gekogashira0000", "Harimaron0000", "Luchabull0000", "Maaiika0000", "Sonans0000", "Tairenar0000", "Yancham0000" };
-
-	static void Open(int n) { for (int i = 0; i < n; i++) AppDataManager.sharedInstance.AddOpenedCharacter(Odemashi[i]); }
 
 	static void Touch() { Player.Touch(new Vector2(360, 640)); Player.Step(); }
 
@@ -93,7 +82,7 @@ public class GameTests : Host
 		Player.Step();
 		Assert.Equal("x 5", Text("BonusMultiplier_Label"));
 		Assert.Equal(3, GameObject.Find("LoadDancer").transform.childCount);
-		Assert.True(GameObject.Find("spotlight_center") != null);
+		Assert.True(Shown("spotlight_center"));
 		Assert.Contains(GameObject.Find("audience_side_Sprite").GetComponent<UISprite>().spriteName, gc.audience.sideNames);
 		// Fast taps during the bonus launch bonus notes worth 100 x5 each half second.
 		int before = gc.score;
@@ -339,8 +328,8 @@ public class GameTests : Host
 		Assert.Equal(star, Enumerable.Range(0, 5).Count(i => GameObject.Find("star_Stripe_" + i) != null));
 		Assert.Equal("Eva_star" + new[] { 1, 2, 2, 3, 4, 5 }[star] + "@2x", GameObject.Find("Evaluation_txt_Stripe").GetComponent<UISprite>().spriteName);
 		// Enough nuts show the lottery; otherwise the nuts still needed, unless every character is open.
-		Assert.Equal(until == null, GameObject.Find("bannerLottery") != null);
-		Assert.Equal(!string.IsNullOrEmpty(until), GameObject.Find("until_Sprite") != null);
+		Assert.Equal(until == null, Shown("bannerLottery"));
+		Assert.Equal(!string.IsNullOrEmpty(until), Shown("until_Sprite"));
 		if (!string.IsNullOrEmpty(until)) Assert.Equal("あと" + until + "コ", Text("GameEnd_UntilNum_Label"));
 		Banners(banners);
 	}
@@ -371,13 +360,13 @@ public class GameTests : Host
 		Click("buttonEvaluation");
 		if (offline)
 		{
-			Assert.True(RunUntil(() => GameObject.Find("UIDialog") != null));
+			Assert.True(RunUntil(() => Shown("UIDialog")));
 			Click("ButtonDialog");
 			Banners("Keyword,Movie,Evaluation,Replay");
 		}
 		else
 		{
-			Assert.True(RunUntil(() => GameObject.Find("Present_Sprite") != null));
+			Assert.True(RunUntil(() => Shown("Present_Sprite")));
 			Assert.Equal("250", Text("GameEnd_PresentNum_Label"));
 			Click("PresentOKBtn_Sprite");
 			Player.Step();
@@ -398,10 +387,10 @@ public class GameTests : Host
 		GameController gc = Game(false);
 		Results(gc, 10, 0, 1);
 		Click("buttonMovie");
-		Assert.True(RunUntil(() => UniWebView.current != null && GameObject.Find("UIWebViewUI") != null));
+		Assert.True(RunUntil(() => UniWebView.current != null && Shown("UIWebViewUI")));
 		Assert.Equal(AppServerStatusManager.sharedInstance.getURLMovieWebView(), UniWebView.current.url);
 		UniWebView.current.RequestClose();
-		Assert.True(RunUntil(() => GameObject.Find("Present_Sprite") != null));
+		Assert.True(RunUntil(() => Shown("Present_Sprite")));
 		Click("PresentOKBtn_Sprite");
 		Assert.Equal(1, AppDataManager.sharedInstance.WatchedMovieID);
 		Assert.Equal(250, PlayerPrefs.GetInt("Nuts"));
@@ -422,7 +411,7 @@ public class GameTests : Host
 		Assert.DoesNotContain("GET /api/v1/users/" + id + "/items/", server.Requests);
 		Player.SetPause(true);
 		Player.SetPause(false);
-		Assert.True(RunUntil(() => GameObject.Find("PokeGet_Sprite") != null));
+		Assert.True(RunUntil(() => Shown("PokeGet_Sprite")));
 		Assert.True(AppDataManager.sharedInstance.isOpenedCharacter("Nyarth0000"));
 		Click("PokeGetOKBtn_Sprite");
 		Player.Step();

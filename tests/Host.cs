@@ -34,6 +34,36 @@ public abstract class Host : IDisposable
 		return done();
 	}
 
+	protected static bool Shown(string name) { return GameObject.Find(name) != null; }
+
+	// The boot's steps behind the closing-date check: the managers and the server settings.
+	protected static void Boot()
+	{
+		Initializer.Initialize();
+		Assert.True(RunUntil(() => AppServerStatusManager.sharedInstance.isActive()));
+	}
+
+	// The boot's own download, as the start runs it for scenes started behind the closing-date check.
+	protected static void Download()
+	{
+		Program.Download();
+		Assert.True(AppServerStatusManager.sharedInstance.isActive());
+		Assert.True(AssetBundleLoadManager.sharedInstance.DownloadProgress >= 1f);
+	}
+
+	// A new launch on the same save folder.
+	protected void Relaunch()
+	{
+		Player.Reset();
+		Player.PersistentDataPath = data;
+		Scenes.RegisterAll();
+	}
+
+	// The characters opened with nuts, in the table's order.
+	protected static readonly string[] Odemashi = { "Pikachu0000", "Gekogashira0000", "Harimaron0000", "Luchabull0000", "Maaiika0000", "Sonans0000", "Tairenar0000", "Yancham0000" };
+
+	protected static void Open(int n) { for (int i = 0; i < n; i++) AppDataManager.sharedInstance.AddOpenedCharacter(Odemashi[i]); }
+
 	protected static void Click(string name) { GameObject.Find(name).SendMessage("OnClick"); Player.Step(); }
 
 	protected static string Text(string name) { return GameObject.Find(name).GetComponent<UILabel>().text; }

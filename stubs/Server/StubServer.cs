@@ -24,6 +24,7 @@ namespace GameServerStub
 		readonly HttpListener mListener;
 		readonly List<string> mRequests = new List<string>();
 		readonly Dictionary<long, List<int>> mItems = new Dictionary<long, List<int>>();
+		readonly Dictionary<string, object> mSettings = new Dictionary<string, object>();
 		long mLastUserId;
 		volatile bool mOffline;
 
@@ -64,6 +65,12 @@ namespace GameServerStub
 			int port = ((IPEndPoint)probe.LocalEndpoint).Port;
 			probe.Stop();
 			return port;
+		}
+
+		// One settings key changed (null: removed) in what the settings file serves from now on.
+		public void SetSetting(string key, object value)
+		{
+			lock (mSettings) mSettings[key] = value;
 		}
 
 		public void Stop()
@@ -134,7 +141,20 @@ namespace GameServerStub
 				{
 					if (doc.RootElement.GetProperty("AppVersion").GetString() != m.Groups[1].Value) return 404;
 				}
-				return Json(text.Replace("{base}", BaseUrl), ref type, ref body);
+				text = text.Replace("{base}", BaseUrl);
+				lock (mSettings)
+				{
+					if (mSettings.Count > 0)
+					{
+						var json = JsonSerializer.Deserialize<Dictionary<string, object>>(text);
+						foreach (KeyValuePair<string, object> setting in mSettings)
+						{
+							if (setting.Value == null) json.Remove(setting.Key); else json[setting.Key] = setting.Value;
+						}
+						text = JsonSerializer.Serialize(json);
+					}
+				}
+				return Json(text, ref type, ref body);
 			}
 			if (path == "/api/v1/users/" || path == "/api/v1/users")
 			{
