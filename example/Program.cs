@@ -34,6 +34,7 @@ public static class Program
 			Player.LoadScene(scene);
 			string line;
 			while ((line = Console.ReadLine()) != null && Command(line.Trim())) { }
+			PlayerPrefs.Save(); // as the player writes them when the app quits
 		}
 		finally { server.Stop(); }
 	}

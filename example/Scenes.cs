@@ -179,7 +179,6 @@ public static class Scenes
 		gc.uiRoot = root.GetComponent<UIRoot>();
 		gc.sequence = GameSequence.Loading;
 		gc.playTime = 20;
-		gc.buttonEffectWords1 = "^bad,^good,^verygood,^excellent,^bonustap,^bonuswait";
 		gc.evaluteTable = new EvaluteTable();
 		gc.scoreTable = new ScoreTable();
 		gc.bonusDrawData = new BonusDrawData();
@@ -260,7 +259,7 @@ public static class Scenes
 		gc.SetButtonEffect();
 		string[] l = { "pikachu", "gekogashira", "luchabull", "hoopa" }, c = { "harimaron", "maaiika", "nyarth" }, r = { "sonans", "tairenar", "yancham" };
 		Func<string[], string[]> btn = n => n.Select(x => "btn_" + Cap(x)).ToArray();
-		Func<string[], AudioClip[]> clips = n => n.Select(x => Clip("SE/" + (x == "yancham" ? SoundDefine.YANCHAM : x))).ToArray();
+		Func<string[], AudioClip[]> clips = n => n.Select(x => Clip("SE/" + x)).ToArray();
 		gc.percussion = new PercussionData {
 			left = pads[0], center = pads[1], right = pads[2], soundL = sounds[0], soundC = sounds[1], soundR = sounds[2],
 			groupL = btn(l), groupC = btn(c), groupR = btn(r), clipL = clips(l), clipC = clips(c), clipR = clips(r) };

@@ -100,6 +100,11 @@ public class AppFlowTests : AppHost
 		server.Offline = true;
 		st.StartCoroutine(st.LoadServerStatus());
 		Assert.True(RunUntil(st.isFailed));
+		// A web page where the settings JSON should be fails the same way.
+		server.Offline = false;
+		AppDefine.urlAppDataJson = server.BaseUrl + "/pages/info.html?";
+		st.StartCoroutine(st.LoadServerStatus());
+		Assert.True(RunUntil(st.isFailed));
 	}
 
 	[Fact]
@@ -315,5 +320,8 @@ public class AppFlowTests : AppHost
 		Assert.Equal(("Sonans0000", "forest0000", 3000000000u, 1234u), (App.CharacterKey, App.StageSongKey, App.Highscore, App.Nuts));
 		Assert.True(App.IsReviewed && App.IsDoneFirstPlay);
 		Assert.Equal((2, "7"), (App.WatchedMovieID, App.OdopokeID));
+		Initializer.Initialize();
+		App.ResetGame();
+		Assert.Empty(App.openedCharacterKey);
 	}
 }

@@ -10,6 +10,7 @@ public class AppRulesTests : AppHost
 	[Theory]
 	[InlineData("NowMovieID", 0L, true)]
 	[InlineData("NowMovieID", -1L, false)]
+	[InlineData("NowMovieID", null, false)]
 	[InlineData("URL Policy", null, false)]
 	[InlineData("URL UserServer", null, false)]
 	[InlineData("URL InputCode", null, false)]

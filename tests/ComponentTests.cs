@@ -210,6 +210,7 @@ public class ComponentTests : Host
 	{
 		PlayerPrefsX.SetLong("CapturedTicks", 254);
 		Assert.Equal("CF000000ff.png", CapturedInfo.newFileName);
+		PlayerPrefs.Save(); // as the player does when the app quits
 		Relaunch();
 		Assert.Equal("CF00000100.png", CapturedInfo.newFileName);
 		Assert.Equal(Path.Combine(data, "CF00000100.png"), CapturedInfo.currentAbsolutePath);
@@ -614,7 +615,7 @@ public class ComponentTests : Host
 	[InlineData("SelectInverse", "A*,B", "A,B*")]
 	[InlineData("DoTask", "A,B^,C", "B,A,C")]
 	[InlineData("DoTask", "A^,Bv", "A,B")]
-	[InlineData("DoTask", "Av,Bv,C", "Bv,A,C")]
+	[InlineData("DoTask", "Av,Bv,C", "A,B,C")]
 	[InlineData("DoTask", "A,B^?,Cx", "A,B^?,_")]
 	public void SingletonLoaderBase_ListEdits(string edit, string before, string after)
 	{

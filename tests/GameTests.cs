@@ -88,10 +88,12 @@ public class GameTests : Host
 		int before = gc.score;
 		for (int f = 0; f < 45; f++) { if (f % 3 == 0) Click("buttonRed"); else Player.Step(); }
 		Assert.True(gc.score > before);
+		Assert.True(GameObject.Find("bonustap").GetComponent<TweenAlpha>().enabled);
 		Assert.Equal(0, (gc.score - before) % 500);
 		Assert.Equal("BonusNoteGold", GameObject.Find("BonusNote(Clone)").GetComponent<Renderer>().sharedMaterial.name);
 		Assert.True(int.Parse(Text("BonusTime_Label")) < 10);
 		Assert.True(RunUntil(() => gc.sequence == GameSequence.Evalute0, 30));
+		Assert.False(Shown("spotlight_center"));
 		GameEndScene end = gc.evaluteData.gameEndScene;
 		Assert.True(end.gameObject.activeSelf);
 		Assert.Equal(gc.score, end.score);

@@ -179,6 +179,8 @@ public class AppDataManager : ScriptableObject
 		newCharacterArray = new List<string>();
 
 		AddFirstStageSong();
+		UpdateOpenedCharacterKey();
+		UpdateOpenedStageSongKey();
 	}
 	
 	public void	LoadData()
@@ -272,10 +274,10 @@ public class AppDataManager : ScriptableObject
 			++i;
 		}
 
-		savedata.Save();
-
-		// Set last so the flag only says "Initialized" once the full save has been written.
+		// Set before the save's flush, so the flag is written to disk together with the data.
 		PlayerPrefs.SetInt( "Initialized", 1 );
+
+		savedata.Save();
 	}
 
 	public	uint	Highscore	{ get { return savedata.highscore; } set { savedata.highscore = value; } }

@@ -32,8 +32,7 @@ public class AppServerStatusManager : MonoBehaviour {
 				{
 					Debug.LogError( typeof(AppServerStatusManager) + "is nothing" );
 				}
-				// If no instance is found this still throws, right after the error is logged.
-				mInstance.InitializeInstance();
+				else mInstance.InitializeInstance();
 			}
 			return mInstance;
 		}
@@ -97,11 +96,10 @@ public class AppServerStatusManager : MonoBehaviour {
 				yield break;
 			}
 			string strJson = www.text;
-			// A null cast result (non-object JSON) leaves mRootJson null, and the validation
-			// getters then throw.
+			// Text that is not a JSON object leaves mRootJson null, which fails like invalid data.
 			mRootJson = Json.Deserialize( strJson ) as IDictionary<string, object>;
 
-			if( this.CheckServerDataValid() == true )
+			if( mRootJson != null && this.CheckServerDataValid() == true )
 			{
 				status = Status.STATUS_ACTIVE;
 
@@ -121,8 +119,7 @@ public class AppServerStatusManager : MonoBehaviour {
 		if( getWebViewURL() == null ) return false;
 		if( getAppStoreURL() == null ) return false;
 		if( getInputCodeURL() == null ) return false;
-		// A missing "NowMovieID" throws on the unboxing cast inside getNowMovieID rather than
-		// returning a negative value.
+		// A missing "NowMovieID" reads as -1.
 		if( getNowMovieID() < 0 ) return false;
 		if( getReviewURL() == null ) return false;
 		if( getWebViewURL() == null ) return false;
@@ -189,7 +186,7 @@ public class AppServerStatusManager : MonoBehaviour {
 	
 	public int getNowMovieID()
 	{
-		long value = (long)getKeyValue( "NowMovieID" );
+		long value = (long)( getKeyValue( "NowMovieID" ) ?? -1L );
 		return (int)value;
 	}
 	//	引き継ぎサイト

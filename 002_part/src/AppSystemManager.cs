@@ -19,7 +19,7 @@ public class AppSystemManager : MonoBehaviour {
 				{
 					Debug.LogError( typeof(AppSystemManager) + "is nothing" );
 				}
-				mInstance.InitializeInstance();
+				else mInstance.InitializeInstance();
 			}
 			return mInstance;
 		}

@@ -28,7 +28,7 @@ public class AssetBundleLoadManager : MonoBehaviour {
 				{
 					Debug.LogError( typeof(AssetBundleLoadManager) + "is nothing" );
 				}
-				mInstance.InitializeInstance();
+				else mInstance.InitializeInstance();
 			}
 			return mInstance;
 		}

@@ -238,11 +238,12 @@ public class ConvertRig : MonoBehaviour
     }
 
     /// <summary>
-    /// Animation event receiver. It is honoured only while the eye is in section 0, so a running
-    /// event frame is not restarted.
+    /// Animation event receiver. Each of the eye and mouth honours it only while in section 0, so a
+    /// running event frame is not restarted.
     /// </summary>
     private void OnEvent()
     {
         if (animateEye.section == 0){ animateEye.isEvent = true; }
+        if (animateMouth.section == 0){ animateMouth.isEvent = true; }
     }
 }

@@ -15,7 +15,7 @@ public class GameController : MonoBehaviour {
 	public string timingTextWords0 = "red,yellow,blue";
 	public string timingTextWords1 = "_bad,_good,_verygood,_excellent";
 	public string buttonEffectWords0 = "red,yellow,blue";
-	public string buttonEffectWords1 = "^bad,^good,^verygood,^excellent";
+	public string buttonEffectWords1 = "^bad,^good,^verygood,^excellent,^bonustap,^bonuswait";
 	public float playTime = 10.0f;
 	public float comboBarMin = 0.203f;
 	public float comboBarMax = 0.952f;
@@ -599,7 +599,7 @@ public class GameController : MonoBehaviour {
 		for (int i = 0;i < mats.Length;i++) {
 			mats[i].SetColor ("_TintColor", new Color(colors[i].r, colors[i].g, colors[i].b, 0));
 		}
-		spotlightTable[param.index].SetActive (true);
+		spotlightTable[param.index].SetActive (false);
 	}
 
 	private IEnumerator LightTurnOn (LightParam param) {

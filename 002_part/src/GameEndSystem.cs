@@ -147,8 +147,8 @@ public class GameEndSystem : SceneBase {
         }
 
         AppDataManager.sharedInstance.Nuts += addNuts;
-        // Clamps the total to GameDefine.NUTS_MAX before saving. The bonus paths that add
-        // buttonAddNutsNum later do not clamp.
+        // Clamps the total to GameDefine.NUTS_MAX before saving; updateNutsNum clamps the bonus
+        // paths that add buttonAddNutsNum later.
         if (AppDataManager.sharedInstance.Nuts > GameDefine.NUTS_MAX) {
             AppDataManager.sharedInstance.Nuts = GameDefine.NUTS_MAX;
         }
@@ -519,6 +519,7 @@ public class GameEndSystem : SceneBase {
 
 		yield return StartCoroutine(WaitTouchScreen());
 		uiSnsPhoto.SetActive (false);
+		Destroy (createdTex);
         SocialManager.sharedInstance.Share(string.Empty, string.Empty, path);
         yield return null;
     }
@@ -539,6 +540,9 @@ public class GameEndSystem : SceneBase {
     }
 
 	private void updateNutsNum () {
+		if (AppDataManager.sharedInstance.Nuts > GameDefine.NUTS_MAX) {
+			AppDataManager.sharedInstance.Nuts = GameDefine.NUTS_MAX;
+		}
 		UILabel nutsLabel01 = gameEndUITop.FindDeep("GameEnd_KinomiTotalNum00_Label", true).GetComponent<UILabel>();
 		UILabel nutsLabel02 = gameEndUITop.FindDeep("GameEnd_KinomiTotalNum01_Label", true).GetComponent<UILabel>();
 		nutsLabel01.text = string.Format ("{0:#,0}", AppDataManager.sharedInstance.Nuts);

@@ -11,7 +11,7 @@ public class HandIKController : MonoBehaviour
         animator = GetComponent<Animator>();
     }
 
-    void Update()
+    void OnAnimatorIK(int layerIndex)
     {
         Vector3 leftHandPos = animator.GetBoneTransform(HumanBodyBones.LeftHand).position;
 

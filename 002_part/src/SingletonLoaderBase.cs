@@ -82,10 +82,10 @@ public abstract class SingletonLoaderBase : ScriptableObject
 		// Copied into a linked list so entries can move while the loop runs.
 		LinkedList<SingletonLoaderObjectBase> list = new LinkedList<SingletonLoaderObjectBase> (data);
 		
-		for (var node = list.First; node != null; node = node.Next) {
+		for (LinkedListNode<SingletonLoaderObjectBase> node = list.First, next; node != null; node = next) {
 			// Neighbours are taken before any move, so Up and Down shift an entry by one place
-			// relative to its neighbours at that moment.
-			var next = node.Next;
+			// relative to its neighbours at that moment, and the loop goes on from the old next.
+			next = node.Next;
 			var previous = node.Previous;
 			if (node.Value.isWorking) {
 				if (node.Value.task == SingletonLoaderObjectBase.Task.Delete) {
@@ -99,8 +99,6 @@ public abstract class SingletonLoaderBase : ScriptableObject
 				} else if (node.Value.task == SingletonLoaderObjectBase.Task.Down) {
 					if (next != null) {
 						list.Remove(node);
-						// After a Down move the loop continues from the moved node, so the entry
-						// it jumped over is not visited again.
 						list.AddAfter(next, node);
 					}
 				}

@@ -49,5 +49,5 @@ public class SoundDefine
 	public static string	PIKACHU					= "pikachu";
 	public static string	SONANS					= "sonans";
 	public static string	TAIRENAR				= "tairenar";
-	public static string	YANCHAM					= "yancham_land01";
+	public static string	YANCHAM					= "yancham";
 }

@@ -146,9 +146,7 @@ public class TitleScene : SceneBase
 
         if (AppDataManager.sharedInstance.AddExtraCharacter())
         {
-            // Not awaited, so isEventFinished becomes true while the new character panel is still
-            // open.
-            StartCoroutine(eventGetDaldedor());
+            yield return StartCoroutine(eventGetDaldedor());
         }
 
         isEventFinished = true;

@@ -15,13 +15,13 @@ public class UIDialogManager : MonoBehaviour {
   public static UIDialogManager sharedInstance {
     get {
       if(mInstance == null) {
-        // Finds an instance already placed in a scene; if none exists, this logs an error and then
-        // throws on the next line.
+        // Finds an instance already placed in a scene; if none exists, this logs an error and the
+        // getter returns null.
         mInstance = (UIDialogManager)FindObjectOfType(typeof(UIDialogManager));
         if (mInstance == null) {
           Debug.LogError(typeof(UIDialogManager) + "is nothing");
         }
-        mInstance.InitializeInstance();
+        else mInstance.InitializeInstance();
       }
       return mInstance;
     }

@@ -38,8 +38,7 @@ public class UserServerManager : MonoBehaviour {
         if (mInstance == null) {
           Debug.LogError(typeof(UserServerManager) + "is nothing");
         }
-        // Throws if no instance is in the scene, right after the error is logged.
-        mInstance.InitializeInstance();
+        else mInstance.InitializeInstance();
       }
       return mInstance;
     }

@@ -40,7 +40,7 @@ public class WebViewManager : MonoBehaviour {
         if (mInstance == null) {
           Debug.LogError(typeof(WebViewManager) + "is nothing");
         }
-        mInstance.InitializeInstance();
+        else mInstance.InitializeInstance();
       }
       return mInstance;
     }
@@ -262,9 +262,9 @@ public class WebViewManager : MonoBehaviour {
   
   public void ShowAlertInWebview(float time, bool first) {
     if (first) {
-      // The float is written into the script with the current culture's formatting, and nothing
-      // runs when first is false.
-      _webView.EvaluatingJavaScript("sample(" + time + ")");
+      // The float is written with the invariant culture's '.', and nothing runs when first is
+      // false.
+      _webView.EvaluatingJavaScript("sample(" + time.ToString(System.Globalization.CultureInfo.InvariantCulture) + ")");
     }
   }
   

@@ -121,9 +121,12 @@ namespace UnityEngine
 		public float GetLayerWeight(int layerIndex) { return L(layerIndex)?.weight ?? 0f; }
 		public void SetLayerWeight(int layerIndex, float weight) { LayerRun l = L(layerIndex); if (l != null && layerIndex > 0) l.weight = weight; }
 
+		// IK goals are taken only inside OnAnimatorIK, as in Unity; elsewhere they are dropped with a warning.
+		bool mInIK;
 		(Vector3 pos, float pw) IK(AvatarIKGoal g) { return R.ik.TryGetValue(g, out var v) ? v : (Vector3.zero, 0f); }
-		public void SetIKPosition(AvatarIKGoal goal, Vector3 goalPosition) { var v = IK(goal); v.pos = goalPosition; R.ik[goal] = v; }
-		public void SetIKPositionWeight(AvatarIKGoal goal, float value) { var v = IK(goal); v.pw = value; R.ik[goal] = v; }
+		bool InIK() { if (!mInIK) Debug.LogWarning("Setting IK goals should only be done in OnAnimatorIK"); return mInIK; }
+		public void SetIKPosition(AvatarIKGoal goal, Vector3 goalPosition) { if (!InIK()) return; var v = IK(goal); v.pos = goalPosition; R.ik[goal] = v; }
+		public void SetIKPositionWeight(AvatarIKGoal goal, float value) { if (!InIK()) return; var v = IK(goal); v.pw = value; R.ik[goal] = v; }
 		public Vector3 GetIKPosition(AvatarIKGoal goal) { return IK(goal).pos; }
 		public float GetIKPositionWeight(AvatarIKGoal goal) { return IK(goal).pw; }
 
@@ -147,7 +150,9 @@ namespace UnityEngine
 			float dt = Time.deltaTime * speed;
 			foreach (LayerRun l in ls) Advance(l, dt);
 			Send("OnAnimatorMove", -1);
+			mInIK = true;
 			for (int i = 0; i < ls.Length; i++) if (ls[i].def.ik) Send("OnAnimatorIK", i);
+			mInIK = false;
 		}
 		void Send(string message, int layer)
 		{

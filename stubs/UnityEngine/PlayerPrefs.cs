@@ -26,7 +26,6 @@ namespace UnityEngine
 		static void Set<T>(string key, string kind, T value)
 		{
 			Prefs[key] = JsonSerializer.SerializeToElement(new Dictionary<string, T> { { kind, value } });
-			Save();
 		}
 		static bool TryGet(string key, string kind, out JsonElement v)
 		{
@@ -38,9 +37,9 @@ namespace UnityEngine
 		public static void SetString(string key, string value) { Set(key, "string", value ?? ""); }
 		public static int GetInt(string key, int defaultValue = 0) { return TryGet(key, "int", out JsonElement v) ? v.GetInt32() : defaultValue; }
 		public static string GetString(string key, string defaultValue = "") { return TryGet(key, "string", out JsonElement v) ? v.GetString() : defaultValue; }
-		public static void DeleteAll() { Prefs.Clear(); Save(); }
+		public static void DeleteAll() { Prefs.Clear(); }
 
-		// Every change is written at once, so nothing is lost if the host stops without Save.
+		// Changes stay in memory until Save, as in Unity: a host stopped before it loses them.
 		public static void Save()
 		{
 			File.WriteAllText(FilePath, JsonSerializer.Serialize(Prefs));
