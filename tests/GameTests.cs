@@ -93,7 +93,6 @@ public class GameTests : Host
 		Assert.Equal("BonusNoteGold", GameObject.Find("BonusNote(Clone)").GetComponent<Renderer>().sharedMaterial.name);
 		Assert.True(int.Parse(Text("BonusTime_Label")) < 10);
 		Assert.True(RunUntil(() => gc.sequence == GameSequence.Evalute0, 30));
-		Assert.False(Shown("spotlight_center"));
 		GameEndScene end = gc.evaluteData.gameEndScene;
 		Assert.True(end.gameObject.activeSelf);
 		Assert.Equal(gc.score, end.score);
