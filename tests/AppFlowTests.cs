@@ -1,4 +1,4 @@
-// One test a job for the boot, the servers, the menu scenes, the web view, the dialogs and the save data.
+// The boot, the servers, the menu scenes, the web view, the dialogs and the save data, one test each.
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -70,7 +70,7 @@ public abstract class AppHost : Host
 public class AppFlowTests : AppHost
 {
 	[Fact]
-	public void Job01_BootStopsAtServiceClosed()
+	public void BootStopsAtServiceClosed()
 	{
 		Player.LoadScene("Main");
 		for (int ok = 0; ok < 3; ok++)
@@ -88,7 +88,7 @@ public class AppFlowTests : AppHost
 	}
 
 	[Fact]
-	public void Job02_ServerSettings()
+	public void ServerSettings()
 	{
 		Boot();
 		AppServerStatusManager st = AppServerStatusManager.sharedInstance;
@@ -108,7 +108,7 @@ public class AppFlowTests : AppHost
 	}
 
 	[Fact]
-	public void Job03_UserRegistrationAndItems()
+	public void UserRegistrationAndItems()
 	{
 		Initializer.Initialize();
 		Assert.True(RunUntil(() => App.OdopokeID != null));
@@ -130,7 +130,7 @@ public class AppFlowTests : AppHost
 	}
 
 	[Fact]
-	public void Job04_Title()
+	public void Title()
 	{
 		Download();
 		Returning("Pikachu0000");
@@ -156,7 +156,7 @@ public class AppFlowTests : AppHost
 	}
 
 	[Fact]
-	public void Job05_Lottery()
+	public void Lottery()
 	{
 		UnityEngine.Random.InitState(5);
 		Enter("Lottery", "Lottery_JoinPokemon_Label");
@@ -172,7 +172,7 @@ public class AppFlowTests : AppHost
 	}
 
 	[Fact]
-	public void Job06_Tutorial()
+	public void Tutorial()
 	{
 		Download();
 		string key = App.AddFirstCharacter();
@@ -190,7 +190,7 @@ public class AppFlowTests : AppHost
 	}
 
 	[Fact]
-	public void Job07_CharacterSelect()
+	public void CharacterSelect()
 	{
 		Download();
 		Returning("Pikachu0000", "Gekogashira0000");
@@ -205,7 +205,7 @@ public class AppFlowTests : AppHost
 	}
 
 	[Fact]
-	public void Job08_Options()
+	public void Options()
 	{
 		Download();
 		Enter("Option", "buttonKeyword");
@@ -229,7 +229,7 @@ public class AppFlowTests : AppHost
 	}
 
 	[Fact]
-	public void Job11_WebView()
+	public void WebView()
 	{
 		UiRoot();
 		WebViewManager wm = WebViewManager.sharedInstance;
@@ -264,7 +264,7 @@ public class AppFlowTests : AppHost
 	}
 
 	[Fact]
-	public void Job12_Dialogs()
+	public void Dialogs()
 	{
 		UiRoot();
 		UIDialogManager ui = UIDialogManager.sharedInstance;
@@ -299,7 +299,7 @@ public class AppFlowTests : AppHost
 	}
 
 	[Fact]
-	public void Job13_SaveData()
+	public void SaveData()
 	{
 		Assert.Equal(new[] { "forest0000" }, App.openedStageSongKey);
 		Assert.Empty(App.openedCharacterKey);

@@ -1,4 +1,4 @@
-// Jobs 14-23: resource tables, sound, screenshot files, dancer face, tail, pose helpers, IK, debug helpers, SingletonLoader, CurrentAssembly.
+// Resource tables, sound, screenshot files, dancer face, tail, pose helpers, IK, debug helpers, SingletonLoader, CurrentAssembly.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -51,7 +51,7 @@ public class ComponentTests : Host
 	static void Steps(int n) { for (int i = 0; i < n; i++) Player.Step(); }
 
 	[Fact]
-	public void Job14_ResourceTables()
+	public void ResourceTables()
 	{
 		var pikachu = (IDictionary<string, object>)Resource00.sharedInstance.characterResources()["Pikachu0000"];
 		Assert.Equal("start_nuts", Resource00Utility.GetPokemonOpenType(pikachu));
@@ -105,7 +105,7 @@ public class ComponentTests : Host
 	}
 
 	[Fact]
-	public void Job15_Sound()
+	public void Sound()
 	{
 		AssetBundle b = Sounds();
 		AudioClip clip = b.LoadAsset<AudioClip>("long");
@@ -194,7 +194,7 @@ public class ComponentTests : Host
 	}
 
 	[Fact]
-	public void Job16_ScreenshotFiles()
+	public void ScreenshotFiles()
 	{
 		string name = CapturedInfo.newFileName;
 		Application.CaptureScreenshot(name);
@@ -260,7 +260,7 @@ public class ComponentTests : Host
 	static float Gain(ConvertRig rig) { return rig.targetColorGain.renderer.materials[0].GetFloat("_Gain"); }
 
 	[Fact]
-	public void Job17_DancerFace()
+	public void DancerFace()
 	{
 		ConvertRig rig = Face(0.5f);
 		Assert.Equal(new Vector2(0.5f, 0.75f), Offset(rig.targetEye));
@@ -303,7 +303,7 @@ public class ComponentTests : Host
 	}
 
 	[Fact]
-	public void Job18_Tail()
+	public void Tail()
 	{
 		TailBone bone = null;
 		Transform tip = null;
@@ -377,7 +377,7 @@ public class ComponentTests : Host
 	}
 
 	[Fact]
-	public void Job19_PoseHelpers()
+	public void PoseHelpers()
 	{
 		Animator anim = null;
 		Transform jaw = null, src = null, copy = null, dst = null, fl = null, rev = null, rev1 = null, bone = null;
@@ -462,7 +462,7 @@ public class ComponentTests : Host
 	}
 
 	[Fact]
-	public void Job20_IKAndFootprints()
+	public void IKAndFootprints()
 	{
 		Animator anim = null;
 		Transform lf = null, rf = null;
@@ -507,7 +507,7 @@ public class ComponentTests : Host
 	}
 
 	[Fact]
-	public void Job21_DebugAndUiHelpers()
+	public void DebugAndUiHelpers()
 	{
 		Animator anim = null;
 		Transform mover = null;
@@ -582,7 +582,7 @@ public class ComponentTests : Host
 	}
 
 	[Fact]
-	public void Job22_SingletonLoader()
+	public void SingletonLoaderLoadsTheManagers()
 	{
 		SingletonLoader loader = SingletonLoader.sharedInstance;
 		string[] names = { "AppSystemManager", "AppServerStatusManager", "UserServerManager", "UIDialogManager", "WebViewManager", "FadeManager", "AssetBundleLoadManager" };
@@ -633,7 +633,7 @@ public class ComponentTests : Host
 	}
 
 	[Fact]
-	public void Job23_CurrentAssembly()
+	public void CurrentAssemblyListsTheScriptAssemblies()
 	{
 		var expected = new[] { typeof(AppDefine).Assembly, typeof(UILabel).Assembly };
 		Assert.Equal(expected.Select(a => a.GetName().Name).OrderBy(n => n), CurrentAssembly.assemblies.Select(a => a.GetName().Name).OrderBy(n => n));

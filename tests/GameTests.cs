@@ -1,4 +1,4 @@
-// Jobs 9 (the rhythm game) and 10 (results): played through the Game scene's lane buttons and touches.
+// The rhythm game and its results: played through the Game scene's lane buttons and touches.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -55,7 +55,7 @@ public class GameTests : Host
 	static NoteController Note(GameController gc, int lane) { var l = gc.queueScore.allNotes[lane]; return l.Count > 0 ? l.First.Value : null; }
 
 	[Fact]
-	public void Job09_RhythmGame()
+	public void RhythmGame()
 	{
 		GameController gc = Game(true);
 		gc.bonusDrawData.level3Rate = 100;
@@ -279,7 +279,7 @@ public class GameTests : Host
 	}
 
 	[Fact]
-	public void Job10_Results()
+	public void ResultsScreen()
 	{
 		GameController gc = Game(false);
 		AppDataManager a = AppDataManager.sharedInstance;
