@@ -182,11 +182,11 @@ public class GameController : MonoBehaviour {
 		labelScore.text = score.ToString ( "#,##0" );
 		labelBonus.text = bonusTimer.ToString ( "0" );
 		labelBonusMultiplier.text = bonusMultiplier.ToString ( "x #,##0.#" );
-		float cbv = ((float)(Mathf.Clamp01((float) comboTotal /100f) * (comboBarMax-comboBarMin)+comboBarMin));
+		float targetComboBarValue = Mathf.Clamp01((float) comboTotal /100f) * (comboBarMax-comboBarMin)+comboBarMin;
 		// Eases the bar toward its target by one eighth of the gap per 1/30 s, so the approach
 		// rate does not depend on frame rate.
-		float cbv2 = (cbv- comboBar.value)/(8.0f)*Time.deltaTime * 30.0f;
-		comboBar.value += cbv2;
+		float comboBarStep = (targetComboBarValue- comboBar.value)/(8.0f)*Time.deltaTime * 30.0f;
+		comboBar.value += comboBarStep;
 		
 		// Records one sample per frame into the ring buffer; reading buttonTouch clears it, so a
 		// tap counts for exactly one frame.
@@ -490,8 +490,7 @@ public class GameController : MonoBehaviour {
 		evaluteData.gameEndScene.score = score;
 		// Seed is the score rounded up to the next thousand, in tens: 1234 gives 20, 0 gives 0.
 		evaluteData.gameEndScene.seed = (score+999)/1000*10;
-		var star = GetStar();
-		evaluteData.gameEndScene.star = star;
+		evaluteData.gameEndScene.star = GetStar();
 		
 		evaluteData.gameEndScene.gameObject.SetActive (true);
 	}
@@ -722,19 +721,19 @@ public class GameController : MonoBehaviour {
 	
 	public void DrawAudience() {
 		int sideCount = audience.sideNames.Length;
-		int centerAlocCount = audience.centerGroupANames.Length;
-		int centerCountDist = audience.centerGroupBNames.Length;
+		int centerGroupACount = audience.centerGroupANames.Length;
+		int centerGroupBCount = audience.centerGroupBNames.Length;
 		// One random draw picks the side sprite with r % sideCount, then the center with r /
 		// sideCount. Group C is only a rare swap for group B at the same index, so it must be at
 		// least as long as group B.
-		int r = UnityEngine.Random.Range(0, (sideCount) * (centerAlocCount + centerCountDist));
+		int r = UnityEngine.Random.Range(0, (sideCount) * (centerGroupACount + centerGroupBCount));
 		audience.side.spriteName = audience.sideNames[r % sideCount];
 		r /= sideCount;
-		if (r < centerAlocCount) {
+		if (r < centerGroupACount) {
 			audience.center.spriteName = audience.centerGroupANames[r];
 			return;
 		}
-		r -= centerAlocCount;
+		r -= centerGroupACount;
 		
 		var rare = UnityEngine.Random.Range(audience.rate.min, audience.rate.max);
 		// The rare rate is a percentage from 0 to 100, itself drawn from audience.rate.
@@ -746,30 +745,29 @@ public class GameController : MonoBehaviour {
 	}
 	
 	public void DrawPercussion() {
-		bool btn_A = AppDataManager.sharedInstance.isOpenedCharacter("Nyarth0000");
-		int type0sz = percussion.groupL.Length;
+		bool isOpenedNyarth = AppDataManager.sharedInstance.isOpenedCharacter("Nyarth0000");
+		int leftCount = percussion.groupL.Length;
 		// The last center entry is removed from the random pool until the character is opened; a
 		// name match from the current character still overrides the draw.
-		int type1sz = (percussion.groupC.Length) - ((btn_A)?0:1);
-		int type2sz = percussion.groupR.Length;
-		int r = UnityEngine.Random.Range(0, type0sz * type1sz * type2sz);
+		int centerCount = (percussion.groupC.Length) - ((isOpenedNyarth)?0:1);
+		int rightCount = percussion.groupR.Length;
+		int r = UnityEngine.Random.Range(0, leftCount * centerCount * rightCount);
 		string charKey = LoadDancer.GetCharacterKey();
 		// Turns the character key into a button name by stripping a leading AD and digits, then
 		// capitalising the first letter. The key must keep at least one character or btnKey[0]
 		// throws.
 		string btnKey = Regex.Replace(charKey, "^AD|[0-9]", string.Empty).ToLower();
 		btnKey = "btn_" + Char.ToUpper(btnKey[0]) + btnKey.Substring(1);
-		int index = -1;
-		index = Array.IndexOf<string>(percussion.groupL, btnKey);
-		index = (index >= 0)? index : r % type0sz;
+		int index = Array.IndexOf<string>(percussion.groupL, btnKey);
+		index = (index >= 0)? index : r % leftCount;
 		percussion.left.spriteName = percussion.groupL[index];
 		percussion.soundL.audioClip = percussion.clipL[index];
-		r /= type0sz;
+		r /= leftCount;
 		index = Array.IndexOf<string>(percussion.groupC, btnKey);
-		index = (index >= 0)? index : r % type1sz;
+		index = (index >= 0)? index : r % centerCount;
 		percussion.center.spriteName = percussion.groupC[index];
 		percussion.soundC.audioClip = percussion.clipC[index];
-		r /= type1sz;
+		r /= centerCount;
 		index = Array.IndexOf<string>(percussion.groupR, btnKey);
 		// After two divisions r is already below groupR.Length, so no modulo is needed.
 		index = (index >= 0)? index : r;
@@ -845,10 +843,10 @@ public class GameController : MonoBehaviour {
 	}
 	
 	public void ShowButtonEffects(int index) {
-		var mUIEffect = buttonEffectTable [index];
-		if (mUIEffect == null) return;
-		mUIEffect.ResetToBeginning();
-		mUIEffect.PlayForward();
+		var effect = buttonEffectTable [index];
+		if (effect == null) return;
+		effect.ResetToBeginning();
+		effect.PlayForward();
 	}
 	
 	/// <summary>
@@ -858,8 +856,8 @@ public class GameController : MonoBehaviour {
 	public void AddSigmaSq(float eval) {
 		if (sequence != GameSequence.Normal) return;
 		// Deviation from a perfect grade of 3: a miss (0) adds 9, and good or bad (1) adds 4.
-		var temp = 3-eval;
-		sigmaSq += (temp* temp);
+		var deviation = 3-eval;
+		sigmaSq += (deviation* deviation);
 		dataN++;
 	}
 	

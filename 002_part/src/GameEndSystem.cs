@@ -287,10 +287,9 @@ public class GameEndSystem : SceneBase {
         // 0.
         initY = 0;
 		int i = 0;
-		foreach (GameObject obj in buttonArray) {
-			GameObject banner = obj as GameObject;
+		foreach (GameObject banner in buttonArray) {
 			// Stacks banners 110 units apart going down: the third banner lands at y -220.
-			banner.transform.localPosition = new Vector3(0, initY + i*-(int)110 );
+			banner.transform.localPosition = new Vector3(0, initY + i*-110 );
 			i++;
 		}
 
@@ -313,7 +312,7 @@ public class GameEndSystem : SceneBase {
             string objname = "star_Stripe_" + i;
             GameObject star = gameEndUITop.FindDeep(objname, true);
             if (star) {
-                if (i < (uint)evaluation) {
+                if (i < evaluation) {
                     star.SetActive(true);
                 } else {
                     star.SetActive(false);
@@ -589,10 +588,10 @@ public class GameEndSystem : SceneBase {
     /// Entry point. Score, nuts and evaluation must be set before Appear reads them in
     /// updateAppData and setAppDataUI.
     /// </summary>
-    public void StartGameEndSystem(uint sc, uint an, uint eva) {
-        this.score = sc;
-		this.addNuts = an;
-        this.evaluation = eva;
+    public void StartGameEndSystem(uint score, uint addNuts, uint evaluation) {
+        this.score = score;
+		this.addNuts = addNuts;
+        this.evaluation = evaluation;
 
         this.shownPanel = ShownPanel.None;
         GAManager.sharedInstance.EventParam ("StartGameEnd");

@@ -10,7 +10,7 @@ public class QueueScore : QueueBase {
 	public static QueueScore sharedInstance {
 		get {
 			if ( mInstance == null ) {
-				mInstance = FindObjectOfType<QueueScore>() as QueueScore;
+				mInstance = FindObjectOfType<QueueScore>();
 			}
 			return mInstance;
 		}
@@ -99,7 +99,7 @@ public class QueueScore : QueueBase {
 		o.transform.parent = noteParent;
 		o.transform.localScale = Vector3.one;
 
-		UISprite sprite = o.GetComponent<UISprite>() as UISprite;
+		UISprite sprite = o.GetComponent<UISprite>();
 		// Anchors the note to its lane's anchor object with fixed side insets of 18 and a fixed
 		// top and bottom of 500.
 		sprite.SetAnchor( notePrefabs[index].anchor.gameObject, 18, 500, -18, 500 );
