@@ -195,10 +195,10 @@ public class AppDataManager : ScriptableObject
 		{
 			IDictionary<string, object>	res = characterResources[charKey] as IDictionary<string, object>;
 			// MiniJSON yields integers as long, so the unboxing cast must be to long, not int.
-			long naznID = (long)res["ID"];
+			long resourceID = (long)res["ID"];
 			foreach( int saveID in savedata.openedCharacterArray )
 			{
-				if( naznID == saveID )
+				if( resourceID == saveID )
 				{
 					openedCharacter.Add( charKey, charKey );
 					break;
@@ -210,10 +210,10 @@ public class AppDataManager : ScriptableObject
 		foreach( string charKey in characterResources.Keys )
 		{
 			IDictionary<string, object>	res = characterResources[charKey] as IDictionary<string, object>;
-			long naznID = (long)res["ID"];
+			long resourceID = (long)res["ID"];
 			foreach( int saveID in savedata.newCharacterArray )
 			{
-				if( naznID == saveID )
+				if( resourceID == saveID )
 				{
 					newCharacterArray.Add( charKey );
 					break;
@@ -226,10 +226,10 @@ public class AppDataManager : ScriptableObject
 		foreach( string stageKey in stageResources.Keys )
 		{
 			IDictionary<string, object>	res = stageResources[stageKey] as IDictionary<string, object>;
-			long naznID = (long)res["ID"];
+			long resourceID = (long)res["ID"];
 			foreach( int saveID in savedata.openedStageSongArray )
 			{
-				if( naznID == saveID )
+				if( resourceID == saveID )
 				{
 					openedStageSong.Add( stageKey, stageKey );
 					break;
@@ -248,8 +248,8 @@ public class AppDataManager : ScriptableObject
 		foreach( string charKey in openedCharacter.Keys )
 		{
 			IDictionary<string, object>	res = characterResources[charKey] as IDictionary<string, object>;
-			long naznID = (long)res["ID"];
-			savedata.openedCharacterArray[i] = (int)naznID;
+			long resourceID = (long)res["ID"];
+			savedata.openedCharacterArray[i] = (int)resourceID;
 			++i;
 		}
 
@@ -258,8 +258,8 @@ public class AppDataManager : ScriptableObject
 		foreach( string charKey in newCharacterArray )
 		{
 			IDictionary<string, object>	res = characterResources[charKey] as IDictionary<string, object>;
-			long naznID = (long)res["ID"];
-			savedata.newCharacterArray[i] = (int)naznID;
+			long resourceID = (long)res["ID"];
+			savedata.newCharacterArray[i] = (int)resourceID;
 			++i;
 		}
 		
@@ -269,8 +269,8 @@ public class AppDataManager : ScriptableObject
 		foreach( string stageKey in openedStageSong.Keys )
 		{
 			IDictionary<string, object>	res = stageResources[stageKey] as IDictionary<string, object>;
-			long naznID = (long)res["ID"];
-			savedata.openedStageSongArray[i] = (int)naznID;
+			long resourceID = (long)res["ID"];
+			savedata.openedStageSongArray[i] = (int)resourceID;
 			++i;
 		}
 
@@ -304,9 +304,9 @@ public class AppDataManager : ScriptableObject
 	//----------------------------
 	public uint	getNeedNutsNum()
 	{
-		int num = GetOpenedOdemashiCharacterNum();
-		Debug.Log( "NeedNuts = " + needNutsTable[num] + "," + num);
-		return needNutsTable[num];
+		int openedCount = GetOpenedOdemashiCharacterNum();
+		Debug.Log( "NeedNuts = " + needNutsTable[openedCount] + "," + openedCount);
+		return needNutsTable[openedCount];
 	}
 
 	public bool	isEnableOpenCharacterFromNuts()
@@ -388,7 +388,7 @@ public class AppDataManager : ScriptableObject
 	public int	GetOpenedOdemashiCharacterNum()
 	{
 		IDictionary<string, object> characterResources = Resource00.sharedInstance.characterResources();
-		int num = 0;
+		int count = 0;
 		foreach( string charKey in characterResources.Keys )
 		{
 			IDictionary<string, object>	res = characterResources[charKey] as IDictionary<string, object>;
@@ -398,11 +398,11 @@ public class AppDataManager : ScriptableObject
 			{
 				if( isOpenedCharacter( charKey ) == true )
 				{
-					++num;
+					++count;
 				}
 			}
 		}
-		return num;
+		return count;
 	}
 
 	public bool	isOpenedCharacter( string charKey )

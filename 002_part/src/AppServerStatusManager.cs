@@ -59,8 +59,7 @@ public class AppServerStatusManager : MonoBehaviour {
 	//	jsonファイル名を取得
 	public string GetJsonFileName()
 	{
-		string jsonPath = AppDefine.urlAppDataJson + "/Android_" + AppSystemUtlity.getAppVersion() + "/AppData_Android.json";
-		return jsonPath;
+		return AppDefine.urlAppDataJson + "/Android_" + AppSystemUtlity.getAppVersion() + "/AppData_Android.json";
 	}
 
 	//	サーバーからステータスのロード

@@ -22,13 +22,13 @@ public static class CapturedInfo {
 		get {
 			long id = PlayerPrefsX.GetLong("CapturedTicks");
 			PlayerPrefsX.SetLong("CapturedTicks", ++id);
-			var n = string.Format(capturedFormat, id);
-			currentAbsolutePath = Path.Combine(folder, n);
+			var fileName = string.Format(capturedFormat, id);
+			currentAbsolutePath = Path.Combine(folder, fileName);
 
 			// Mobile callers get the bare file name. Other platforms get the full path.
 			// currentAbsolutePath always holds the full path.
 			if (Application.platform == RuntimePlatform.IPhonePlayer || Application.platform == RuntimePlatform.Android) {
-				return n;
+				return fileName;
 			} else {
 				return currentAbsolutePath;
 			}

@@ -42,9 +42,9 @@ public class MainScene : SceneBase
         Debug.Log("road ncmb " + AppDefine.NCMBSettingsPath);
         // The settings prefab is instantiated once and kept across scene loads so later scenes can
         // reach the NCMB service.
-        GameObject gameObject = Resources.Load(AppDefine.NCMBSettingsPath) as GameObject;
-        GameObject gameObject2 = Instantiate<GameObject>(gameObject);
-        DontDestroyOnLoad(gameObject2);
+        GameObject settingsPrefab = Resources.Load(AppDefine.NCMBSettingsPath) as GameObject;
+        GameObject settingsInstance = Instantiate<GameObject>(settingsPrefab);
+        DontDestroyOnLoad(settingsInstance);
     }
 
     private IEnumerator eventMainScene()

@@ -118,7 +118,7 @@ public class SEManager : MonoBehaviour {
 		get {
 			if ( mInstance == null )
 			{
-				mInstance = FindObjectOfType<SEManager>() as SEManager;
+				mInstance = FindObjectOfType<SEManager>();
 			}
 			return mInstance;
 		}

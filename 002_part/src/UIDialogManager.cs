@@ -83,8 +83,8 @@ public class UIDialogManager : MonoBehaviour {
       EventDelegate.Add (button.onClick, onDialogButton);
     }
     
-    GameObject buttonText = this.uiDialog.FindDeep ("Dialog_Main_Label");
-    UILabel text = buttonText.GetComponent<UILabel>();
+    GameObject mainLabel = this.uiDialog.FindDeep ("Dialog_Main_Label");
+    UILabel text = mainLabel.GetComponent<UILabel>();
     text.text = msg;
    
     // Callers poll IsActive to wait until the player dismisses the dialog.
