@@ -61,9 +61,7 @@ public class Resource00 {
     // throws.
     if (resources00 == null) return null;
     
-    IDictionary<string,object> json = resources00 [key] as IDictionary<string,object>;
-    
-    return json;
+    return resources00 [key] as IDictionary<string,object>;
   }
   
   

@@ -31,7 +31,7 @@ public static class ResourceData {
 		if( bufferSize <= 0 ) return null;
 		byte[] bytes = new byte[bufferSize];
 		Marshal.Copy( buffer, bytes, 0, bufferSize );
-		List<string> cameraKeys = new List<string>();
+		List<string> values = new List<string>();
 		int prev = 0;
 		for( int i = 0; i < bufferSize; i++ )
 		{
@@ -40,12 +40,12 @@ public static class ResourceData {
 			if( bytes[i] == 0 )
 			{
 				string s = Encoding.UTF8.GetString( bytes, prev, i - prev );
-				cameraKeys.Add( s );
+				values.Add( s );
 				prev = i + 1;
 			}
 		}
 
-		return cameraKeys.ToArray();
+		return values.ToArray();
 	}
 
 	// character の ResourceData.plist のある場所のデータを string [] で取得
@@ -103,20 +103,17 @@ public static class ResourceData {
 	// キャラクターのキーを渡して名前を返す
 	public static string GetCharacterName(string key){
 		// Gives null when the key is absent or the value is not a string.
-		var name = DebugSettings.sharedInstance.characterNamesHash[ key ] as string;
-		return name;
+		return DebugSettings.sharedInstance.characterNamesHash[ key ] as string;
 	}
 
 	// キャラクターのキーを渡してダンス名を返す
 	public static string GetCharacterDanceName(string key){
-		var name = DebugSettings.sharedInstance.characterDancesHash[ key ] as string;
-		return name;
+		return DebugSettings.sharedInstance.characterDancesHash[ key ] as string;
 	}
 
 	// ステージのキーを渡してステージ名を返す
 	public static string GetStageSceneName(string key){
-		var name = DebugSettings.sharedInstance.stagesHash[ key ] as string;
-		return name;
+		return DebugSettings.sharedInstance.stagesHash[ key ] as string;
 	}
 
 	// 指定のステージキーが向き合い設定かどうかを返す

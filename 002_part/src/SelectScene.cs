@@ -51,7 +51,7 @@ public class SelectScene : SceneBase
             AppDataManager.sharedInstance.useCharacter(AppDataManager.sharedInstance.CharacterKey);
         }
 
-        IDictionary<string, object> charlist = Resource00.sharedInstance.characterResources() as IDictionary<string, object>;
+        IDictionary<string, object> charlist = Resource00.sharedInstance.characterResources();
         // If no banner was chosen, the previously stored CharacterKey is used; a key missing from
         // the list throws.
         IDictionary<string, object> characterEntry = charlist[AppDataManager.sharedInstance.CharacterKey] as IDictionary<string, object>;

@@ -108,13 +108,13 @@ public abstract class SingletonLoaderBase : ScriptableObject
 			}
 		}
 		
-		ArrayList list2 = new ArrayList();
+		ArrayList ordered = new ArrayList();
 		
 		foreach (SingletonLoaderObjectBase item in list) {
-			list2.Add(item);
+			ordered.Add(item);
 		}
 		
-		SetData(list2);
+		SetData(ordered);
 	}
 
 }

@@ -140,7 +140,7 @@ public class TitleScene : SceneBase
         // Cycles 0, 1, 2, so the web view shows on one title visit in three.
         AppDataManager.sharedInstance.WebViewWatchCount = (AppDataManager.sharedInstance.WebViewWatchCount + 1) % 3;
 
-        CommonSoundManager.PlayBgm("bgm_01");
+        CommonSoundManager.PlayBgm(SoundDefine.BGM_01);
 
         yield return StartCoroutine(UserServerManager.sharedInstance.GetItemList());
 
@@ -183,7 +183,7 @@ public class TitleScene : SceneBase
             lblodopoke.text = string.Format(string.Empty);
         }
 
-        CommonSoundManager.PlayBgm("bgm_01");
+        CommonSoundManager.PlayBgm(SoundDefine.BGM_01);
         isEventFinished = true;
     }
 
