@@ -119,9 +119,9 @@ public class AnimatorTester : MonoBehaviour
 		if (animator == null || !animator.gameObject.activeSelf) {
 			animator = null;
 			GameObject[] avatars = GameObject.FindGameObjectsWithTag ("Dancer");
-			foreach (GameObject am in avatars) {
-				if (am.activeSelf) {
-					animator = am.GetComponent<Animator> ();
+			foreach (GameObject avatar in avatars) {
+				if (avatar.activeSelf) {
+					animator = avatar.GetComponent<Animator> ();
 					break;
 				}
 			}

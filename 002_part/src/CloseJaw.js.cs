@@ -19,8 +19,8 @@ public class CloseJaw : MonoBehaviour
 	{
 		// Counts only while layer 0 has settled in a Dance or BDance state. Any transition counts
 		// as not dancing and resets the weight.
-		bool tag = !animator.IsInTransition(0) ? animator.GetCurrentAnimatorStateInfo(0).IsTag("Dance") || animator.GetCurrentAnimatorStateInfo(0).IsTag("BDance") : false;
-		if(!tag)
+		bool isDancing = !animator.IsInTransition(0) ? animator.GetCurrentAnimatorStateInfo(0).IsTag("Dance") || animator.GetCurrentAnimatorStateInfo(0).IsTag("BDance") : false;
+		if(!isDancing)
 		{
 			weight = 0;
 			return;

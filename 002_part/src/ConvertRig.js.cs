@@ -190,8 +190,8 @@ public class ConvertRig : MonoBehaviour
     {
         // Rigs drive the face whenever layer 0 is not settled in Dance or BDance, including during
         // transitions.
-        bool tag = (animator != null && !animator.IsInTransition(0)) ? animator.GetCurrentAnimatorStateInfo(0).IsTag("Dance") || animator.GetCurrentAnimatorStateInfo(0).IsTag("BDance") : false;
-        if (!tag)
+        bool isDancing = (animator != null && !animator.IsInTransition(0)) ? animator.GetCurrentAnimatorStateInfo(0).IsTag("Dance") || animator.GetCurrentAnimatorStateInfo(0).IsTag("BDance") : false;
+        if (!isDancing)
         {
             UpdateRigTexture(2, 4, 10.0f, 1, rigEye, targetEye);
             UpdateRigTexture(2, 4, 10.0f, 1, rigMouth, targetMouth);
@@ -220,7 +220,7 @@ public class ConvertRig : MonoBehaviour
         Material material = target.renderer.materials[target.index];
         // n / h picks the column and n % h the row. n = 5 on a 2x4 atlas gives the offset (0.5,
         // 0.75), and n = 0 gives (0, 0).
-        float x = (int)(n / h) / (float)w;
+        float x = (n / h) / (float)w;
         float y = (float)((h - n % h) % h) / (float)h;
         material.SetTextureOffset("_MainTex", new Vector2(x, y));
     }

@@ -25,9 +25,9 @@ public class FloatObject : MonoBehaviour {
 	{
 		// Checks both the current and the next state so that the bob keeps going during
 		// transitions into or out of a dance.
-		bool	isref = animator.GetCurrentAnimatorStateInfo(0).IsTag("Dance") || animator.GetCurrentAnimatorStateInfo(0).IsTag("BDance") || animator.GetNextAnimatorStateInfo(0).IsTag("Dance") || animator.GetNextAnimatorStateInfo(0).IsTag("BDance");
+		bool	isDancing = animator.GetCurrentAnimatorStateInfo(0).IsTag("Dance") || animator.GetCurrentAnimatorStateInfo(0).IsTag("BDance") || animator.GetNextAnimatorStateInfo(0).IsTag("Dance") || animator.GetNextAnimatorStateInfo(0).IsTag("BDance");
 		
-		if( isref==true )
+		if( isDancing==true )
 		{
 			Vector3	pos = target.localPosition;
 			

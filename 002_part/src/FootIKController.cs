@@ -21,14 +21,14 @@ public class FootIKController : MonoBehaviour
 	private void OnAnimatorIK(int Layer)
 	{
 		Debug.Log(this.transform.position.y);
-		Vector3 brakeLeftFootPos09 = this.leftFoot.position;
+		Vector3 leftFootPos = this.leftFoot.position;
 		// Zeroing y pins the foot to ground level; x and z follow the marker.
-		brakeLeftFootPos09.y = 0f;
+		leftFootPos.y = 0f;
 		this.animator.SetIKPositionWeight(AvatarIKGoal.LeftFoot, 1f);
-		this.animator.SetIKPosition(AvatarIKGoal.LeftFoot, brakeLeftFootPos09);
-		Vector3 brakeRightFootPos09 = this.rightFoot.position;
-		brakeRightFootPos09.y = 0f;
+		this.animator.SetIKPosition(AvatarIKGoal.LeftFoot, leftFootPos);
+		Vector3 rightFootPos = this.rightFoot.position;
+		rightFootPos.y = 0f;
 		this.animator.SetIKPositionWeight(AvatarIKGoal.RightFoot, 1f);
-		this.animator.SetIKPosition(AvatarIKGoal.RightFoot, brakeRightFootPos09);
+		this.animator.SetIKPosition(AvatarIKGoal.RightFoot, rightFootPos);
 	}
 }

@@ -22,7 +22,7 @@ public class LoadDancer : MonoBehaviour
     protected static LoadDancer mInstance = null;
     public static LoadDancer sharedInstance
     {
-        // For If execution order has not been confirmed, use sharedInstance.
+        // Use sharedInstance where the order of execution is not settled.
         get { return mInstance; }
     }
 
@@ -144,7 +144,7 @@ public class LoadDancer : MonoBehaviour
     {
         dancersWork = null;
 
-        Animator[] children = transform.GetComponentsInChildren<Animator>() as Animator[];
+        Animator[] children = transform.GetComponentsInChildren<Animator>();
         for(int i = 0; i < children.Length; ++i)
         {
             children[i].runtimeAnimatorController = null;
@@ -168,10 +168,10 @@ public class LoadDancer : MonoBehaviour
     bool CreateChildrenCenter()
     {
         this.mainCharacterKey = GetCharacterKey();
-        GameObject gameObject = dancersHash[mainCharacterKey] as GameObject;
+        GameObject mainPrefab = dancersHash[mainCharacterKey] as GameObject;
         // A key with no loaded prefab, such as a locked or failed character, returns false and
         // leaves dancersWork null.
-        if (gameObject == null) { return false; }
+        if (mainPrefab == null) { return false; }
 
         // Slot 0 is the main dancer. Slots 1 and 2 stay null until CreateChildrenSide fills them.
         int count = 3;
@@ -181,11 +181,11 @@ public class LoadDancer : MonoBehaviour
 
         dancersWork = new GameObject[count];
 
-        GameObject instantiate = Instantiate(mDancers[0]) as GameObject;
+        GameObject instantiate = Instantiate(mDancers[0]);
         instantiate.transform.parent = transform;
 
-        SADanceBaseModifier motionIO = instantiate.GetComponent<SADanceBaseModifier>();
-        motionIO.isHidden = true;
+        SADanceBaseModifier modifier = instantiate.GetComponent<SADanceBaseModifier>();
+        modifier.isHidden = true;
 
         GameDancer gameDancer = instantiate.GetComponent<GameDancer>();
         gameDancer.enterSE = this.GetAudioClip();
@@ -224,11 +224,11 @@ public class LoadDancer : MonoBehaviour
         this.ResetValue();
         for (int i = 1; i < mDancers.Length; ++i)
         {
-            GameObject instantiate = Instantiate(mDancers[i]) as GameObject;
+            GameObject instantiate = Instantiate(mDancers[i]);
             instantiate.transform.parent = transform;
 
-            SADanceBaseModifier motionIO = instantiate.GetComponent<SADanceBaseModifier>();
-            motionIO.isHidden = true;
+            SADanceBaseModifier modifier = instantiate.GetComponent<SADanceBaseModifier>();
+            modifier.isHidden = true;
             
             dancersWork[i] = instantiate;
         }
@@ -242,7 +242,7 @@ public class LoadDancer : MonoBehaviour
     {
         if(remainderList.Count == 0){ return null; }  // 一人も居ないので規定dancer指定でも別処理必要
         int index = Random.Range(0, remainderList.Count);
-        object obj = remainderList[index] as object;
+        object obj = remainderList[index];
         remainderList.RemoveAt(index);
         return obj;
     }
